@@ -7,7 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using solrilin.minicooper.model;
 using solrilin.minicooper.util;
-using Resource1=MobileTrak_Lite___Windows.solrilin.minicooper.localisation.Resource1;
+using Resource1=MobileTrakLite.solrilin.minicooper.localisation.Resource1;
 
 
 namespace solrilin.minicooper.reader

@@ -27,7 +27,7 @@ namespace solrilin.minicooper.ui {
        		// height stay 0.
        		Assembly assembly = Assembly.GetExecutingAssembly();
        		Stream stream = assembly.GetManifestResourceStream( 
-       			"MobileTrak_Lite___Windows.solrilin.minicooper.ui.img.mobiletrak_splash_320x240.jpg" );
+       			"MobileTrakLite.solrilin.minicooper.ui.img.mobiletrak_splash_320x240.jpg" );
        		if( stream != null ){
 	    		Image image = new Bitmap( stream );
 	    		width = image.Width;

@@ -407,10 +407,10 @@ namespace solrilin.minicooper.ui {
 				this._statusPanel.Enabled = true;
 				// With the status bar on, the list gives up the bar's height. For example, 268
 				// minus 18 leaves 250.
-				this._tagListPanel.Size = new Size(this.Size.Width,this.Size.Height - this._statusPanel.Size.Height);
+				this._tagListPanel.Size = new Size(this.ClientSize.Width,this.ClientSize.Height - this._statusPanel.Size.Height);
 			}else{
 				this._statusPanel.Enabled = false;
-				this._tagListPanel.Size = this.Size;
+				this._tagListPanel.Size = this.ClientSize;
 			}
 			// The list size was just reset, so the 80-pixel soft-keyboard shift is applied again
 			// while the input panel is up.
