@@ -1,0 +1,47 @@
+using System.IO;
+using solrilin.minicooper.model;
+using Xunit;
+
+namespace MobileTrakLite.Tests
+{
+    public class ImportContainerTests
+    {
+        public const string SiteXml =
+            "<mobiletrak version=\"1.0\">" +
+            "<assets><asset name=\"Pump\" desc=\"Bay 2\"><tag id=\"00001234\" taggroupid=\"ABCDEF\"/></asset>" +
+            "<asset name=\"Cart\"><tag id=\"00005678\" taggroupid=\"GHIJKL\"/></asset></assets>" +
+            "<zones><zone id=\"1\" name=\"Dock\" roomlocatorid=\"012\"/></zones>" +
+            "<taggroups readerfamily=\"M\"><taggroup id=\"ABCDEF\" treatcode=\"00A\"/><taggroup id=\"GHIJKL\" treatcode=\"04D\"/></taggroups>" +
+            "</mobiletrak>";
+
+        public static string write(string name, string xml)
+        {
+            string path = Path.Combine(Path.GetTempPath(), name);
+            File.WriteAllText(path, xml);
+            return path;
+        }
+
+        [Fact]
+        public void LoadsAssetsZonesAndTagGroups()
+        {
+            ImportContainer ic = new ImportContainer();
+            Assert.Equal(7, ic.loadFromFile(write("site.xml", SiteXml)));
+            Configuration c = ic.Configuration;
+            Assert.Equal(2, c.Tags.Count);
+            Assert.Equal("Pump", ((Tag)c.TagHash["00001234ABCDEF"]).AssetName);
+            Assert.Equal("Dock", ((Zone)c.ZoneHash["012"]).Name);
+            Assert.Equal(2, c.Groups.Count);
+            Assert.Equal("M", c.ReaderFamily);
+        }
+
+        [Fact]
+        public void RefusesAWrongVersionAndAMissingFile()
+        {
+            ImportContainer ic = new ImportContainer();
+            Assert.Equal(0, ic.loadFromFile(write("v2.xml", SiteXml.Replace("version=\"1.0\"", "version=\"2.0\""))));
+            Assert.Equal("Unsupported xml version", ic.XmlError);
+            Assert.Empty(ic.Configuration.Tags);
+            Assert.Equal(-1, new ImportContainer().loadFromFile("/nonexistent/site.xml"));
+        }
+    }
+}
