@@ -116,7 +116,14 @@ namespace solrilin.minicooper.reader {
         case DeviceType.bluetooth:
           switch (ri.StackType) {
             case StackType.Microsoft:
-              _currentDevice = new SerialReader(ri, 0);
+              // With a device address the reader is reached over a Bluetooth socket, otherwise
+              // through the stack's virtual serial port.
+              if (ri.BdAddr!=null) {
+                _currentDevice = new solrilin.minicooper.readerwm.BluetoothReader(ri);
+              }
+              else {
+                _currentDevice = new SerialReader(ri, 0);
+              }
               break;
             case StackType.Widcomm:
               _currentDevice = new SerialReader(ri, 0);

@@ -2651,11 +2651,12 @@ namespace solrilin.minicooper.reader
     }
 
     /// <summary>
-    /// map voltage to a percent
+    /// map voltage to a percent: linear from 5000 mV (empty) to 6800 mV (full), so 6755 mV is 97
     /// </summary>
     private int getVoltagePercent(int mv)
     {
-      return 0;
+      int pct = (mv - 5000) * 100 / 1800;
+      return Math.Max(0, Math.Min(100, pct));
     }
   }
 }

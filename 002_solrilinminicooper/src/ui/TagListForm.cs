@@ -276,6 +276,9 @@ namespace solrilin.minicooper.ui {
 						_sound.alert();
 					}else{
 						switch(_options.Sound){
+							case 1:
+								_sound.play();
+								break;
 						}
 					}
 					// Vibration fires either for a pending vibrate alert or whenever the Vibrate
@@ -868,6 +871,7 @@ namespace solrilin.minicooper.ui {
             ConfigurationEditor form = new ConfigurationEditor(_configuration);
             if(form.ShowDialog() == DialogResult.OK) {
                 this.setConfiguration(form.Configuration,this._inventoryMode);
+                this._engine.setConfiguration(_configuration);
                 this._engine.setupGroups();
                 this._engine.refreshTags(_configuration.Tags);
             }
