@@ -1,0 +1,23 @@
+using solrilin.minicooper.reader;
+using solrilin.minicooper.readerwm;
+using Xunit;
+
+namespace MobileTrakLite.Tests
+{
+    public class ReaderTests
+    {
+        [Fact]
+        public void AMicrosoftStackReaderWithAnAddressIsReachedOverBluetooth()
+        {
+            Reader reader = new Reader("M");
+            reader.setReaderStatus(new ReaderStatus());
+            reader.setCurrentDevice(new ReaderInfo(DeviceType.bluetooth, StackType.Microsoft, "Mini", new byte[] { 1, 2, 3, 4, 5, 6 }, "COM5"));
+            Assert.IsType<BluetoothReader>(reader.CurrentDevice);
+            // This machine has no Bluetooth socket.
+            Assert.Equal(-2, reader.connect());
+
+            reader.setCurrentDevice(new ReaderInfo(DeviceType.bluetooth, StackType.Microsoft, "Mini", null, "COM5"));
+            Assert.IsType<SerialReader>(reader.CurrentDevice);
+        }
+    }
+}
