@@ -32,6 +32,12 @@ namespace solrilin.minicooper
             Configuration configuration = new Configuration(store.Tags, store.Groups, store.Zones,
                 store.Readers, store.FileName, store.ReaderFamily);
 
+            // The Store keeps each asset's zone id; its name comes from the configuration's zones.
+            foreach (Tag tag in configuration.Tags)
+                foreach (Zone zone in configuration.Zones)
+                    if (zone.Id == tag.ZoneId)
+                        tag.ZoneName = zone.Name;
+
             ReaderStatus status = new ReaderStatus();
             Reader reader = new Reader(store.ReaderFamily);
             reader.setReaderStatus(status);
