@@ -66,12 +66,14 @@ namespace solrilin.minicooper
             form.setConfiguration(configuration, inventory);
             form.UpdateStatus(status);
 
+            // The stream stops while the list can still take the engine's events; a streamer that
+            // is still busy (connecting) after stopStream's wait is ended by cleanupStream.
+            form.Closing += delegate { engine.stopStream(); engine.cleanupStream(); };
             engine.startStream();
             splash.Close();
             // Shown modally: the form's Close menu ends it by setting DialogResult.
             form.ShowDialog();
 
-            engine.stopStream();
             store.serialize();
         }
 

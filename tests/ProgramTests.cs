@@ -44,13 +44,10 @@ namespace MobileTrakLite.Tests
         {
             _main = new Thread(() => Program.Main(args));
             _main.SetApartmentState(ApartmentState.STA);
+            // A program left hanging by a failed test must not keep the runner alive.
+            _main.IsBackground = true;
             _main.Start();
-            Form = ProgramTests.waitFor(() => {
-                foreach (System.Windows.Forms.Form f in Application.OpenForms)
-                    if (f is TagListForm && f.Visible)
-                        return (TagListForm)f;
-                return null;
-            });
+            Form = UI.form<TagListForm>();
             return Form;
         }
 
@@ -76,7 +73,17 @@ namespace MobileTrakLite.Tests
         public void Dispose()
         {
             if (_main.IsAlive)
-                close();
+            {
+                // A failed test may leave dialogs open over the list: they close first, newest first.
+                List<System.Windows.Forms.Form> open = UI.openForms().FindAll(f => f.Visible);
+                open.Reverse();
+                foreach (System.Windows.Forms.Form f in open)
+                {
+                    f.BeginInvoke(new MethodInvoker(f.Close));
+                    UI.closed(f);
+                }
+                _main.Join(10000);
+            }
             if (_saved != null)
                 File.WriteAllBytes(StorePath, _saved);
         }
