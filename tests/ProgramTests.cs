@@ -120,6 +120,12 @@ namespace MobileTrakLite.Tests
                 Assert.Single(form.LastTagList);
                 Assert.Equal("Pump", form.LastTagList[0].AssetName);
                 Assert.Equal("Offline", run.statusText());
+                // Diagnostics before any status event shows the status the start handed over.
+                UI.menu(form, 1, 1);
+                DiagnosticsForm diagnostics = UI.form<DiagnosticsForm>();
+                Thread.Sleep(1500);
+                Assert.Equal("-1", UI.get(diagnostics, () => UI.control<Label>(diagnostics, "tagUseLabel").Text));
+                UI.on(diagnostics, diagnostics.Close);
 
                 File.Delete(ProgramRun.StorePath);
                 run.close();
