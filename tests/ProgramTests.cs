@@ -25,7 +25,8 @@ namespace MobileTrakLite.Tests
         public TagListForm Form;
 
         /// <summary>
-        /// Writes the Store the program starts from: these assets, groups and zones, no saved reader.
+        /// Writes the Store the program starts from: these assets, groups and zones, no saved reader,
+        /// the options as new but sorted by name.
         /// </summary>
         public ProgramRun(List<Tag> tags, List<Group> groups, List<Zone> zones)
         {
@@ -36,6 +37,7 @@ namespace MobileTrakLite.Tests
             store.Tags = tags;
             store.Groups = groups;
             store.Zones = zones;
+            store.Options.update(new Options());
             store.Options.SortBy = 1;
             store.serialize();
         }
