@@ -9,14 +9,6 @@ namespace MobileTrakLite.Tests
 {
     public class ConfigurationEditorTests
     {
-        public const string SiteXml =
-            "<mobiletrak version=\"1.0\"><assets>" +
-            "<asset name=\"Forklift\"><tag id=\"00001001\" taggroupid=\"MOTION\"/></asset>" +
-            "<asset name=\"Cart\"><tag id=\"00001002\" taggroupid=\"SIGNPT\"/></asset></assets>" +
-            "<zones><zone id=\"1\" name=\"Dock\" roomlocatorid=\"012\"/></zones>" +
-            "<taggroups readerfamily=\"M\"><taggroup id=\"MOTION\" treatcode=\"00A\"/><taggroup id=\"SIGNPT\" treatcode=\"04A\"/></taggroups>" +
-            "</mobiletrak>";
-
         public static ProgramRun pumpOnly()
         {
             return new ProgramRun(new List<Tag> { ProgramTests.asset("00001234", "ABCDEF", "Pump") },
@@ -58,7 +50,7 @@ namespace MobileTrakLite.Tests
             {
                 TagListForm list = run.start("127.0.0.1", standIn.Port.ToString());
                 ConfigurationEditor editor = openEditor(list);
-                Assert.Contains("was imported", import(editor, SiteXml));
+                Assert.Contains("was imported", import(editor, ImportContainerTests.SiteXml));
                 Assert.Equal(2, rows(editor));
                 UI.menu(editor, 1, 3);
                 UI.closed(editor);
@@ -67,7 +59,7 @@ namespace MobileTrakLite.Tests
                 names.Sort();
                 Assert.Equal(new[] { "Cart", "Forklift" }, names);
                 Tag cart = list.LastTagList.Find(t => t.Id == "00001002");
-                ProgramTests.waitFor(() => cart.ZoneName == "Dock" && standIn.received("G,SIGNPT,04,0,1,1") ? "" : null);
+                ProgramTests.waitUntil(() => cart.ZoneName == "Dock" && standIn.received("G,SIGNPT,04,0,1,1"));
             }
         }
 
@@ -78,10 +70,10 @@ namespace MobileTrakLite.Tests
             {
                 TagListForm list = run.start();
                 ConfigurationEditor editor = openEditor(list);
-                Assert.Contains("Unsupported xml version", import(editor, SiteXml.Replace("version=\"1.0\"", "version=\"2.0\"")));
-                Assert.Contains("The file holds no tag groups.", import(editor, SiteXml.Substring(0, SiteXml.IndexOf("<taggroups")) + "</mobiletrak>"));
+                Assert.Contains("Unsupported xml version", import(editor, ImportContainerTests.SiteXml.Replace("version=\"1.0\"", "version=\"2.0\"")));
+                Assert.Contains("The file holds no tag groups.", import(editor, ImportContainerTests.SiteXml.Substring(0, ImportContainerTests.SiteXml.IndexOf("<taggroups")) + "</mobiletrak>"));
                 Assert.Equal(1, rows(editor));
-                import(editor, SiteXml);
+                import(editor, ImportContainerTests.SiteXml);
                 Assert.Equal(2, rows(editor));
                 UI.menu(editor, 0);
                 UI.closed(editor);

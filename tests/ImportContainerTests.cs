@@ -6,12 +6,15 @@ namespace MobileTrakLite.Tests
 {
     public class ImportContainerTests
     {
+        /// <summary>
+        /// A configuration file as the import reads it: two assets, a zone and two tag groups.
+        /// </summary>
         public const string SiteXml =
-            "<mobiletrak version=\"1.0\">" +
-            "<assets><asset name=\"Pump\" desc=\"Bay 2\"><tag id=\"00001234\" taggroupid=\"ABCDEF\"/></asset>" +
-            "<asset name=\"Cart\"><tag id=\"00005678\" taggroupid=\"GHIJKL\"/></asset></assets>" +
+            "<mobiletrak version=\"1.0\"><assets>" +
+            "<asset name=\"Forklift\"><tag id=\"00001001\" taggroupid=\"MOTION\"/></asset>" +
+            "<asset name=\"Cart\"><tag id=\"00001002\" taggroupid=\"SIGNPT\"/></asset></assets>" +
             "<zones><zone id=\"1\" name=\"Dock\" roomlocatorid=\"012\"/></zones>" +
-            "<taggroups readerfamily=\"M\"><taggroup id=\"ABCDEF\" treatcode=\"00A\"/><taggroup id=\"GHIJKL\" treatcode=\"04D\"/></taggroups>" +
+            "<taggroups readerfamily=\"M\"><taggroup id=\"MOTION\" treatcode=\"00A\"/><taggroup id=\"SIGNPT\" treatcode=\"04A\"/></taggroups>" +
             "</mobiletrak>";
 
         public static string write(string name, string xml)
@@ -28,7 +31,7 @@ namespace MobileTrakLite.Tests
             Assert.Equal(7, ic.loadFromFile(write("site.xml", SiteXml)));
             Configuration c = ic.Configuration;
             Assert.Equal(2, c.Tags.Count);
-            Assert.Equal("Pump", ((Tag)c.TagHash["00001234ABCDEF"]).AssetName);
+            Assert.Equal("Forklift", ((Tag)c.TagHash["00001001MOTION"]).AssetName);
             Assert.Equal("Dock", ((Zone)c.ZoneHash["012"]).Name);
             Assert.Equal(2, c.Groups.Count);
             Assert.Equal("M", c.ReaderFamily);

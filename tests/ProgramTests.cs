@@ -105,6 +105,11 @@ namespace MobileTrakLite.Tests
             throw new TimeoutException();
         }
 
+        public static void waitUntil(Func<bool> done)
+        {
+            waitFor(() => done() ? "" : null);
+        }
+
         public static Tag asset(string id, string group, string name)
         {
             Tag t = new Tag(id, group);
@@ -158,7 +163,7 @@ namespace MobileTrakLite.Tests
                 Tag forklift = form.LastTagList.Find(t => t.Id == "00001001");
                 Tag cart = form.LastTagList.Find(t => t.Id == "00001002");
                 Tag fridge = form.LastTagList.Find(t => t.Id == "00001003");
-                waitFor(() => forklift.Motion && cart.ZoneName == "Dock" && fridge.Temp == 25.0 ? "" : null);
+                waitUntil(() => forklift.Motion && cart.ZoneName == "Dock" && fridge.Temp == 25.0);
                 Assert.Equal("Online", run.statusText());
                 Assert.Equal(80, forklift.SSID);
             }

@@ -63,18 +63,13 @@ namespace MobileTrakLite.Tests
             return new Configuration(new List<Tag>(tags), g, new List<Zone>(), null, "", "M");
         }
 
-        public static void waitUntil(Func<bool> done)
-        {
-            ProgramTests.waitFor(() => done() ? "" : null);
-        }
-
         [Fact]
         public void ConnectsAndParsesVersionAndStatusReplies()
         {
             using (ReaderStandIn standIn = new ReaderStandIn())
             using (EngineRun run = new EngineRun(standIn.Port, config(new string[0]), true, false))
             {
-                waitUntil(() => run.Status.Online && run.Status.BatteryLevel != -1 && run.Status.RangeSetting == 5);
+                ProgramTests.waitUntil(() => run.Status.Online && run.Status.BatteryLevel != -1 && run.Status.RangeSetting == 5);
                 Assert.Equal("Mini Reader", run.Status.ProductName);
                 Assert.Equal("BT-3.0c", run.Status.Version);
                 Assert.Equal("40MHz", run.Status.DspVersion);
@@ -93,7 +88,7 @@ namespace MobileTrakLite.Tests
                 port = standIn.Port;
             using (EngineRun run = new EngineRun(port, config(new string[0]), true, true))
             {
-                waitUntil(() => !run.Engine.IsStreamOn);
+                ProgramTests.waitUntil(() => !run.Engine.IsStreamOn);
                 Assert.False(run.Status.Online);
                 Assert.Equal("Could not connect to the network reader.", run.Status.Message);
                 Assert.False(run.Engine.IsReadingTags);
@@ -110,7 +105,7 @@ namespace MobileTrakLite.Tests
             using (ReaderStandIn standIn = new ReaderStandIn(reply))
             using (EngineRun run = new EngineRun(standIn.Port, config(new string[0]), true, false))
             {
-                waitUntil(() => run.Status.BatteryLevel != -1);
+                ProgramTests.waitUntil(() => run.Status.BatteryLevel != -1);
                 Assert.Equal(level, run.Status.BatteryLevel);
             }
         }
@@ -128,7 +123,7 @@ namespace MobileTrakLite.Tests
                 Configuration c = config(new[] { "ONE", "00A" }, new Tag("00000001", "ONE"));
                 using (EngineRun run = new EngineRun(standIn.Port, c, false, true))
                 {
-                    waitUntil(() => run.last("00000001") != null);
+                    ProgramTests.waitUntil(() => run.last("00000001") != null);
                     Thread.Sleep(1500);
                     Assert.Null(run.last("00000002"));
                     Assert.Null(run.last("00000003"));
@@ -136,7 +131,7 @@ namespace MobileTrakLite.Tests
                 }
                 using (EngineRun run = new EngineRun(standIn.Port, c, true, true))
                 {
-                    waitUntil(() => run.last("00000001") != null && run.last("00000002") != null);
+                    ProgramTests.waitUntil(() => run.last("00000001") != null && run.last("00000002") != null);
                     Assert.Null(run.last("00000003"));
                 }
             }
@@ -148,10 +143,10 @@ namespace MobileTrakLite.Tests
             using (ReaderStandIn standIn = new ReaderStandIn("H,00000001,GONE,S80,P0", "H,00000002,GONE,S80,P0"))
             using (EngineRun run = new EngineRun(standIn.Port, config(new[] { "ONE", "00A" }), true, true))
             {
-                waitUntil(() => run.last("00000002") != null);
+                ProgramTests.waitUntil(() => run.last("00000002") != null);
                 run.Engine.addDeletedTag(new Tag("00000002", "ONE"));
                 run.forget();
-                waitUntil(() => run.last("00000001") != null);
+                ProgramTests.waitUntil(() => run.last("00000001") != null);
                 Thread.Sleep(1500);
                 Assert.Null(run.last("00000002"));
             }
@@ -174,7 +169,7 @@ namespace MobileTrakLite.Tests
             using (ReaderStandIn standIn = new ReaderStandIn(heard))
             using (EngineRun run = new EngineRun(standIn.Port, config(groups.ToArray()), true, true))
             {
-                waitUntil(() => Array.TrueForAll(codes, c => run.last(c) != null));
+                ProgramTests.waitUntil(() => Array.TrueForAll(codes, c => run.last(c) != null));
                 Assert.True(run.last("00A").Motion);
                 Assert.True(run.last("00B").Tamper);
                 Assert.True(run.last("01A").Panic);

@@ -79,7 +79,7 @@ namespace MobileTrakLite.Tests
                 TagDetailsForm details = UI.form<TagDetailsForm>();
                 Assert.Equal("00001002", UI.get(details, () => UI.control<Label>(details, "tagId").Text));
                 string count = UI.get(details, () => UI.control<Label>(details, "beaconCount").Text);
-                ProgramTests.waitFor(() => UI.get(details, () => UI.control<Label>(details, "beaconCount").Text) != count ? "" : null);
+                ProgramTests.waitUntil(() => UI.get(details, () => UI.control<Label>(details, "beaconCount").Text) != count);
                 UI.menu(details, 0);
                 UI.closed(details);
 
@@ -129,21 +129,21 @@ namespace MobileTrakLite.Tests
             using (ProgramRun run = new ProgramRun(new List<Tag>(), new List<Group> { new Group("ONE", "00A") }, new List<Zone>()))
             {
                 TagListForm list = run.start("127.0.0.1", standIn.Port.ToString());
-                ProgramTests.waitFor(() => rows(list).Count == 3 ? "" : null);
+                ProgramTests.waitUntil(() => rows(list).Count == 3);
                 UI.menu(list, 1, 9);
-                ProgramTests.waitFor(() => list.LastTagList.TrueForAll(t => !t.Enabled) ? "" : null);
+                ProgramTests.waitUntil(() => list.LastTagList.TrueForAll(t => !t.Enabled));
                 UI.menu(list, 1, 8);
-                ProgramTests.waitFor(() => list.LastTagList.TrueForAll(t => t.Enabled) ? "" : null);
+                ProgramTests.waitUntil(() => list.LastTagList.TrueForAll(t => t.Enabled));
 
                 select(list, "00000002");
                 UI.menu(list, 1, 10);
-                ProgramTests.waitFor(() => rows(list).Count == 2 ? "" : null);
+                ProgramTests.waitUntil(() => rows(list).Count == 2);
                 Thread.Sleep(2500);
                 Assert.Null(row(list, "00000002"));
                 Assert.Equal(2, list.LastTagList.Count);
 
                 UI.menu(list, 1, 11);
-                ProgramTests.waitFor(() => rows(list).Count == 0 ? "" : null);
+                ProgramTests.waitUntil(() => rows(list).Count == 0);
                 Thread.Sleep(2500);
                 Assert.Empty(list.LastTagList);
                 Assert.Equal("0 of 25", UI.get(list, () => UI.control<Label>(list, "_assetCountLabel").Text));
@@ -187,14 +187,14 @@ namespace MobileTrakLite.Tests
                 new List<Group> { new Group("ONE", "00A") }, new List<Zone>()))
             {
                 TagListForm list = run.start("127.0.0.1", standIn.Port.ToString());
-                ProgramTests.waitFor(() => list.LastTagList.TrueForAll(t => t.SSID > 0) ? "" : null);
+                ProgramTests.waitUntil(() => list.LastTagList.TrueForAll(t => t.SSID > 0));
                 options(list, o => o.SortBy = 1);
-                ProgramTests.waitFor(() => order(list)[0] == "Alpha" && order(list)[2] == "Charlie" ? "" : null);
+                ProgramTests.waitUntil(() => order(list)[0] == "Alpha" && order(list)[2] == "Charlie");
                 options(list, o => o.SortBy = 4);
-                ProgramTests.waitFor(() => order(list)[0] == "Alpha" && order(list)[1] == "Bravo" ? "" : null);
+                ProgramTests.waitUntil(() => order(list)[0] == "Alpha" && order(list)[1] == "Bravo");
                 standIn.hear("H,00000001,GONE,S90,P0", "H,00000002,GONE,S50,P0");
                 options(list, o => o.SortBy = 3);
-                ProgramTests.waitFor(() => order(list)[2] == "Bravo" ? "" : null);
+                ProgramTests.waitUntil(() => order(list)[2] == "Bravo");
                 // Rows follow the list.
                 Thread.Sleep(1500);
                 Assert.Equal("Bravo", rows(list)[2].Tag.AssetName);
@@ -211,7 +211,7 @@ namespace MobileTrakLite.Tests
                 new List<Group> { new Group("TEMP", "04D"), new Group("PRES", "04E") }, new List<Zone>()))
             {
                 TagListForm list = run.start("127.0.0.1", standIn.Port.ToString());
-                ProgramTests.waitFor(() => sensorText(list, "00000001") == "25C" && sensorText(list, "00000002") == "221\nkPa" ? "" : null);
+                ProgramTests.waitUntil(() => sensorText(list, "00000001") == "25C" && sensorText(list, "00000002") == "221\nkPa");
                 options(list, o => o.Units = 1);
                 Assert.Equal("77F", sensorText(list, "00000001"));
                 Assert.Equal("32\nPSI", sensorText(list, "00000002"));
@@ -219,7 +219,7 @@ namespace MobileTrakLite.Tests
                 select(list, "00000001");
                 UI.menu(list, 1, 4);
                 TagDetailsForm details = UI.form<TagDetailsForm>();
-                ProgramTests.waitFor(() => UI.get(details, () => UI.control<Label>(details, "tempLabel").Text) == "77F" ? "" : null);
+                ProgramTests.waitUntil(() => UI.get(details, () => UI.control<Label>(details, "tempLabel").Text) == "77F");
                 UI.menu(details, 0);
                 UI.closed(details);
             }

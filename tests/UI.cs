@@ -70,7 +70,7 @@ namespace MobileTrakLite.Tests
         /// </summary>
         public static void closed(Form f)
         {
-            ProgramTests.waitFor(() => f.IsDisposed || !f.Visible ? "" : null);
+            ProgramTests.waitUntil(() => f.IsDisposed || !f.Visible);
         }
 
         /// <summary>
