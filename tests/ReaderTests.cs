@@ -19,5 +19,16 @@ namespace MobileTrakLite.Tests
             reader.setCurrentDevice(new ReaderInfo(DeviceType.bluetooth, StackType.Microsoft, "Mini", null, "COM5"));
             Assert.IsType<SerialReader>(reader.CurrentDevice);
         }
+
+        [Fact]
+        public void TheFourValueDiagnosticReplyGivesTheTagUsePercent()
+        {
+            Reader reader = new Reader("M");
+            ReaderStatus status = new ReaderStatus();
+            reader.setReaderStatus(status);
+            Assert.Equal(1, reader.parseDiagnostic("DD,40,120,3,4"));
+            Assert.Equal(120, status.EventsA);
+            Assert.Equal(75, status.TagUse);
+        }
     }
 }

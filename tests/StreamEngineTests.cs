@@ -157,19 +157,21 @@ namespace MobileTrakLite.Tests
         {
             string[] codes = { "00A", "00B", "01A", "01B", "02A", "02B", "02C", "02D", "02E", "04A", "04C", "04D", "04E", "04F", "04I", "04H", "04J" };
             string[] payloads = { "2", "2", "034", "020", "40", "04", "01", "02", "74", "012", "761", "431", "012", "177", "761", "003", "741" };
-            List<string> groups = new List<string>();
-            string[] heard = new string[codes.Length];
+            // A group written with a lower-case treat code, a 04J signpost, and a 04F temperature of
+            // 50 C (count 2235) in its high and low halves.
+            List<string> groups = new List<string> { "TLOW", "04c" };
+            List<string> heard = new List<string> { "H,04c,GTLOW,S80,P761", "H,04JS,GT04J,S80,P012", "H,04FH,GT04F,S80,P242", "H,04FL,GT04F,S80,P566" };
             for (int i = 0; i < codes.Length; i++)
             {
                 groups.Add("T" + codes[i]);
                 groups.Add(codes[i]);
                 // An 00A tag reports motion by a sighting of type M rather than by its payload.
-                heard[i] = (i == 0 ? "M," : "H,") + codes[i] + ",GT" + codes[i] + ",S80,P" + payloads[i];
+                heard.Add((i == 0 ? "M," : "H,") + codes[i] + ",GT" + codes[i] + ",S80,P" + payloads[i]);
             }
-            using (ReaderStandIn standIn = new ReaderStandIn(heard))
+            using (ReaderStandIn standIn = new ReaderStandIn(heard.ToArray()))
             using (EngineRun run = new EngineRun(standIn.Port, config(groups.ToArray()), true, true))
             {
-                ProgramTests.waitUntil(() => Array.TrueForAll(codes, c => run.last(c) != null));
+                ProgramTests.waitUntil(() => heard.TrueForAll(h => run.last(h.Split(',')[1]) != null));
                 Assert.True(run.last("00A").Motion);
                 Assert.True(run.last("00B").Tamper);
                 Assert.True(run.last("01A").Panic);
@@ -190,6 +192,14 @@ namespace MobileTrakLite.Tests
                 Assert.True(run.last("04J").Fluid);
                 foreach (string c in codes)
                     Assert.Equal(c, run.last(c).TreatCode);
+
+                Assert.True(run.last("04c").Door);
+                Assert.Equal("04C", run.last("04c").TreatCode);
+                Assert.Equal(10, run.last("04JS").SignPost);
+                Tag agro = new Tag("04F", "T04F");
+                foreach (string id in new[] { "04FH", "04FL" })
+                    agro.setTemperature04F(run.last(id).HighTemp, run.last(id).LowTemp);
+                Assert.Equal(50.0, agro.Temp, 1);
             }
         }
     }

@@ -480,9 +480,8 @@ namespace solrilin.minicooper.model
                 if (_highTemp != -1)
                 {
 					int n=_highTemp|lowTemp;
-					if (n>2047) n=n|unchecked((int)0xfffff000); // convert to signed integer
-					// Linear conversion at 0.04 degrees per count from -39.4; for example 1610
-					// gives 25.0.
+					// Linear conversion of the unsigned 12-bit count at 0.04 degrees per count from
+					// -39.4; for example 1610 gives 25.0.
 					double dd=-39.4d+0.04d*(double)n;
 					
 					if (this._temp!=dd) 

@@ -550,14 +550,10 @@ namespace solrilin.minicooper.reader {
             token = data.Substring(prev, curr-prev);
             prev = curr + 1;
             a = Int32.Parse(token);
-          }
-          if ((curr = data.IndexOf(",", prev)) >= 0) {
-            token = data.Substring(prev, curr-prev);
-            prev = curr + 1;
+            // The last value runs to the end of the line; a=3 and b=4 gives 75.
+            token = data.Substring(prev, data.Length - prev);
             b = Int32.Parse(token);
-            // This is integer arithmetic: a/b is truncated before the multiplication, so a=3 and
-            // b=4 gives 0, not 75. A b of 0 throws DivideByZeroException.
-            _readerStatus.TagUse = a/b*100;
+            _readerStatus.TagUse = (int)((float)a/(float)b*100);
             return 1;
           }
         }

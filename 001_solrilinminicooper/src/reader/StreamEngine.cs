@@ -404,8 +404,7 @@ namespace solrilin.minicooper.reader
       // its id.
       long deviceIndex = -1;
       String treat = "";
-      g.TreatCode.ToUpper();
-      // Treat codes are matched case-sensitively, since the ToUpper result is not stored.
+      g.TreatCode = g.TreatCode.ToUpper();
       if (g.TreatCode.StartsWith("00"))
       {
         if (g.TreatCode.Length > 2)
@@ -2580,8 +2579,13 @@ namespace solrilin.minicooper.reader
                 // 432 - 447 carry no data
                 if (payload < 432 || payload > 447)
                 {
+                    // 0 - 431 (SignPost)
+                    if (payload < 432)
+                    {
+                        t.SignPost = payload;
+                    }
                     // 448 - 463 (Clear + DryContact + Motion + Tamper)
-                    if (payload >= 448 && payload <= 463)
+                    else if (payload >= 448 && payload <= 463)
                     {
                         t.TreatCode = "04I";
                         if (payload == 448)
