@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -232,6 +233,34 @@ namespace MobileTrakLite.Tests
         {
             TagField r = row(list, id);
             return UI.get(list, () => r.Controls.Count > 4 ? r.Controls[4].Text : "");
+        }
+
+        [Fact]
+        public void FlagsOfATagFirstHeardInInventoryModeClearAfterThreeSightings()
+        {
+            using (ReaderStandIn standIn = new ReaderStandIn("M,00000005,GONE,S80,P0"))
+            using (ProgramRun run = new ProgramRun(new List<Tag>(), new List<Group> { new Group("ONE", "00A") }, new List<Zone>()))
+            {
+                TagListForm list = run.start("127.0.0.1", standIn.Port.ToString());
+                ProgramTests.waitUntil(() => row(list, "00000005") != null);
+                TagField r = row(list, "00000005");
+                Tag tag = r.Tag;
+                Assert.True(tag.Motion);
+                // The details are open while the flag clears.
+                select(list, "00000005");
+                UI.menu(list, 1, 4);
+                TagDetailsForm details = UI.form<TagDetailsForm>();
+                standIn.hear("H,00000005,GONE,S60,P0");
+                // While the flag counts down, the row still takes the new signal.
+                ProgramTests.waitUntil(() => tag.SSID == 60);
+                Assert.True(tag.Motion);
+                ProgramTests.waitUntil(() => UI.get(details, () => UI.control<Label>(details, "motion").Text) == "no");
+                UI.menu(details, 0);
+                UI.closed(details);
+                // The row drops its motion icon.
+                ProgramTests.waitUntil(() => !UI.get(list, () => r.Controls.OfType<ImageControl>().Any()));
+                run.close();
+            }
         }
 
         [Fact]

@@ -448,7 +448,7 @@ namespace solrilin.minicooper.ui
                         {
                             if (_imageControls[i] != null)
                             {
-                                this.Controls.Remove(_imageControls[i]);
+                                _imageControls[i].Dispose();
                                 _imageControls[i] = null;
                             }
                         }
@@ -534,7 +534,9 @@ namespace solrilin.minicooper.ui
             Control ic = _imageControls[iimage];
             if (ic != null)
             {
-                this.Controls.Remove(ic);
+                // Dispose takes it off the row and ends its window; a control only removed was
+                // still painted, without a parent.
+                ic.Dispose();
                 _imageControls[iimage] = null;
             }
         }

@@ -577,6 +577,8 @@ namespace solrilin.minicooper.ui {
 						this.Invoke(new AddTagHandler(this.addTag),new object[]{tag});
 					}else{
 						tag = new Tag(t);
+						// Arms the flags' three-sighting countdown, as for a configured tag.
+						this.updateTag(tag,t);
 						this.Invoke(new AddTagHandler(this.addTag),new object[]{tag});
 					}
 					return;
@@ -645,6 +647,7 @@ namespace solrilin.minicooper.ui {
 				tagEvent.Fluid != tag.Fluid || 
 				tagEvent.FluidDisconnect != tag.FluidDisconnect
             ) {
+                update = true;
             }else{
                 // When no flag changed, a new signal strength or a clear event still forces a
                 // redraw.
