@@ -271,9 +271,14 @@ namespace MobileTrakLite.Tests
                 new List<Group> { new Group("ONE", "00A") }, new List<Zone>()))
             {
                 TagListForm list = run.start();
-                MethodInfo keyDown = typeof(TagListForm).GetMethod("TagListForm_KeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                // The key goes where the message loop sends it: to the focused control, the row's
+                // check box, or to the list when no row has the focus.
                 Func<Keys, string> press = k => UI.get(list, () => {
-                    keyDown.Invoke(list, new object[] { list, new KeyEventArgs(k) });
+                    Control focused = list;
+                    while (focused is ContainerControl && ((ContainerControl)focused).ActiveControl != null)
+                        focused = ((ContainerControl)focused).ActiveControl;
+                    Message m = Message.Create(focused.Handle, 0x100 /* WM_KEYDOWN */, (IntPtr)k, IntPtr.Zero);
+                    focused.PreProcessMessage(ref m);
                     return list.getSelectedTag() == null ? "" : list.getSelectedTag().Id;
                 });
                 selectNone(list);

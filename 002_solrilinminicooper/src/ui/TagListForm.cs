@@ -981,6 +981,16 @@ namespace solrilin.minicooper.ui {
             }
         }
 
+        /// <summary>
+        /// The focused row takes the arrow keys before KeyPreview sees them, so they are handed to
+        /// TagListForm_KeyDown here.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
+            KeyEventArgs e = new KeyEventArgs(keyData);
+            TagListForm_KeyDown(this, e);
+            return e.Handled || base.ProcessCmdKey(ref msg, keyData);
+        }
+
         private void inputPanel1_EnabledChanged(object sender, System.EventArgs e) {
 			if (this.inputPanel1.Enabled) {
                 // The status bar and the list move up by 80 pixels while the soft keyboard is
