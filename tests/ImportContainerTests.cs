@@ -35,6 +35,16 @@ namespace MobileTrakLite.Tests
             Assert.Equal("Dock", ((Zone)c.ZoneHash["012"]).Name);
             Assert.Equal(2, c.Groups.Count);
             Assert.Equal("M", c.ReaderFamily);
+
+            // Assets written as empty elements, first and last, cost no other asset or section.
+            ic = new ImportContainer();
+            Assert.Equal(7, ic.loadFromFile(write("empty.xml", SiteXml.Replace("<assets>", "<assets><asset name=\"Spare\"/>").Replace("</assets>", "<asset name=\"Spare\"/></assets>"))));
+            Assert.Equal(2, ic.Configuration.Tags.Count);
+
+            // A zone written by toXml reads back with its name as typed.
+            ic = new ImportContainer();
+            ic.loadFromString("<mobiletrak version=\"1.0\"><zones>" + new Zone("R&D \"Lab\" <2>", "012").toXml() + "</zones></mobiletrak>");
+            Assert.Equal("R&D \"Lab\" <2>", ((Zone)ic.Configuration.ZoneHash["012"]).Name);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using solrilin.minicooper.util;
+using System.Security;
 
 namespace solrilin.minicooper.model
 {
@@ -41,16 +42,16 @@ namespace solrilin.minicooper.model
 		}
 
 		/// <summary>
-		/// Returns an empty string when Id or TreatCode is null. Values are inserted as they are,
-		/// so quotes or angle brackets in them end up in the XML unchanged.
+		/// Returns an empty string when Id or TreatCode is null. Values are escaped for XML
+		/// attributes.
 		/// </summary>
 		public string toXml()
 		{
 			if( Id != null && TreatCode != null )
 			{
 				StringBuilder sb = new StringBuilder( "        <taggroup" );
-				sb.Append( " id=\"" + Id + "\" treatcode=\"" + TreatCode + "\"" );
-				sb.Append( " family=\"" + Family + "\"" + "/>" + "\n" );
+				sb.Append( " id=\"" + SecurityElement.Escape( Id ) + "\" treatcode=\"" + SecurityElement.Escape( TreatCode ) + "\"" );
+				sb.Append( " family=\"" + SecurityElement.Escape( Family ) + "\"" + "/>" + "\n" );
 				return sb.ToString();
 			}
 			return "";

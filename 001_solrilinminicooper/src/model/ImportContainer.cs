@@ -206,6 +206,9 @@ namespace solrilin.minicooper.model
 				switch(reader.NodeType) {
 					case XmlNodeType.Element: 
 						if(reader.HasAttributes && reader.Name.Equals("asset",StringComparison.CurrentCultureIgnoreCase)) {
+							// An empty asset element has no tag children, so the next node is not read
+							// for them.
+							bool empty = reader.IsEmptyElement;
 							Tag t = new Tag("","");
 							// Every asset attribute goes to Tag.setValue, which decides which
 							// names it keeps.
@@ -214,7 +217,7 @@ namespace solrilin.minicooper.model
 									t.setValue(reader.Name, reader.Value);
 								}
 							}
-							while(reader.Read()) {
+							while(!empty && reader.Read()) {
 								// Child elements of an asset must all be tag elements in a row;
 								// the first node that is not one ends the loop.
 								if(!reader.Name.Equals("tag", StringComparison.CurrentCultureIgnoreCase)) {
@@ -239,10 +242,8 @@ namespace solrilin.minicooper.model
 						}
 					break;
 					case XmlNodeType.EndElement: 
-						// The end match is case-sensitive here, unlike the start-tag tests, so a
-						// differently cased closing tag is not seen and parsing goes on until the
-						// stream ends.
-						if(reader.LocalName == "assets") {
+						// The end match ignores case, like the start-tag tests.
+						if(reader.LocalName.Equals("assets", StringComparison.CurrentCultureIgnoreCase)) {
 							return count;
 						}
 						break;
@@ -279,7 +280,7 @@ namespace solrilin.minicooper.model
 						}
 						break;
 					case XmlNodeType.EndElement: 
-						if(reader.LocalName == "zones") {
+						if(reader.LocalName.Equals("zones", StringComparison.CurrentCultureIgnoreCase)) {
 							return count;
 						}
 						break;
@@ -316,9 +317,8 @@ namespace solrilin.minicooper.model
 						}
 						break;
 					case XmlNodeType.EndElement: 
-						// As with assets, a closing tag must be spelled exactly "taggroups" for
-						// the section to end.
-						if(reader.LocalName == "taggroups") {
+						// As with assets, the closing tag ends the section whatever its case.
+						if(reader.LocalName.Equals("taggroups", StringComparison.CurrentCultureIgnoreCase)) {
 							return count;
 						}
 					break;

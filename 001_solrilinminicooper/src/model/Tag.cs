@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Security;
 
 namespace solrilin.minicooper.model
 {
@@ -700,14 +702,14 @@ namespace solrilin.minicooper.model
 		  System.Text.StringBuilder XmlString=new System.Text.StringBuilder("        <asset");
           
 		  if (_assetName!=null)
-			  XmlString.Append(" name=\"" + _assetName + "\"");
+			  XmlString.Append(" name=\"" + SecurityElement.Escape(_assetName) + "\"");
 		  if (_description!=null)
-			  XmlString.Append(" desc=\"" + _description + "\"");
+			  XmlString.Append(" desc=\"" + SecurityElement.Escape(_description) + "\"");
 		  if (_zoneId!=-1)
 			  XmlString.Append(" zoneid=\"" + _zoneId + "\"");
           
           // lastseen is written in seconds, from the millisecond _lastBeacon.
-          XmlString.Append(">\n            <tag id=\""+_id+"\" taggroupid=\""+_group+"\" lastseen=\""+_lastBeacon/1000+"\"");
+          XmlString.Append(">\n            <tag id=\""+SecurityElement.Escape(_id)+"\" taggroupid=\""+SecurityElement.Escape(_group)+"\" lastseen=\""+_lastBeacon/1000+"\"");
 		  if (LowBattery) XmlString.Append(" battery=\"yes\"");
 		  if (Motion) XmlString.Append(" motion=\"yes\"");
 		  if (Panic) XmlString.Append(" panic=\"yes\"");
@@ -718,9 +720,9 @@ namespace solrilin.minicooper.model
 		  if (TreatCode=="04J") XmlString.Append(" fluid=\""+(Fluid?"wet":"dry")+"\"");
 		  if (FluidDisconnect) XmlString.Append(" fluiddisconnect=\"yes\"");
 		  if (Tamper) XmlString.Append(" tamper=\"yes\"");
-		  if (HasTemp) XmlString.Append(" temp=\""+Temp.ToString()+"\"");
-		  if (HasHum) XmlString.Append(" humidity=\""+Humidity.ToString()+"\"");
-		  if (HasPressure) XmlString.Append(" pressure=\""+Pressure.ToString()+"\"");
+		  if (HasTemp) XmlString.Append(" temp=\""+Temp.ToString(CultureInfo.InvariantCulture)+"\"");
+		  if (HasHum) XmlString.Append(" humidity=\""+Humidity.ToString(CultureInfo.InvariantCulture)+"\"");
+		  if (HasPressure) XmlString.Append(" pressure=\""+Pressure.ToString(CultureInfo.InvariantCulture)+"\"");
 		  if (SensorLowBattery) XmlString.Append(" sensorlowbattery=\""+SensorLowBattery.ToString()+"\"");
 		  XmlString.Append("/>\n        </asset>\n");
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Security;
 
 namespace solrilin.minicooper.model
 {
@@ -95,13 +96,13 @@ namespace solrilin.minicooper.model
 			if (_name != null)
 			{
 				StringBuilder sb = new StringBuilder("        <zone");
-				sb.Append(" id=\"" + _id + "\" name=\"" + _name + "\"");
+				sb.Append(" id=\"" + _id + "\" name=\"" + SecurityElement.Escape(_name) + "\"");
 
 				// The roomlocatorid attribute appears only when a value is set. For example, id 12
 				// and name Lab give <zone id="12" name="Lab"/>.
 				if (_rlval != "")
 				{
-					sb.Append(" roomlocatorid=\"" + _rlval + "\"");
+					sb.Append(" roomlocatorid=\"" + SecurityElement.Escape(_rlval) + "\"");
 				}
 
 				sb.Append("/>\n");

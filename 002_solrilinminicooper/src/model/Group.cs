@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.IO;
+using System.Security;
 
 namespace solrilin.minicooper.model
 {
@@ -47,8 +48,8 @@ namespace solrilin.minicooper.model
 			if (Id != null && TreatCode != null )
 			{
 				StringBuilder b = new StringBuilder("        <taggroup");
-				b.Append(" id=\""+ Id +"\" treatcode=\""+TreatCode+"\"");
-				b.Append(" family="+"\""+ Family +"\"");
+				b.Append(" id=\""+ SecurityElement.Escape(Id) +"\" treatcode=\""+SecurityElement.Escape(TreatCode)+"\"");
+				b.Append(" family="+"\""+ SecurityElement.Escape(Family) +"\"");
 				b.Append("/>\n");
 
 				return b.ToString();

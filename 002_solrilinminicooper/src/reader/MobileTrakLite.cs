@@ -1084,6 +1084,8 @@ namespace solrilin.minicooper.model
 						{
 							if (reader.HasAttributes && reader.Name.Equals("asset", StringComparison.CurrentCultureIgnoreCase) )
 							{
+								// An empty asset element has no tag children to read.
+								bool empty = reader.IsEmptyElement;
                                 Tag tag = new Tag("", "");
 								while (reader.MoveToNextAttribute())
 								{
@@ -1096,7 +1098,7 @@ namespace solrilin.minicooper.model
 								// Consecutive tag elements set the tag's id and group, and the
 								// last one wins. The first node with another name ends the loop
 								// and is consumed.
-								while (reader.Read() && reader.Name.Equals("tag", StringComparison.CurrentCultureIgnoreCase) ) // Tag element skip to next element
+								while (!empty && reader.Read() && reader.Name.Equals("tag", StringComparison.CurrentCultureIgnoreCase) ) // Tag element skip to next element
 								{
 									while (reader.MoveToNextAttribute())
 									{
@@ -1121,7 +1123,7 @@ namespace solrilin.minicooper.model
 						}
 						case XmlNodeType.EndElement:
 						{
-							if (reader.LocalName == "assets")
+							if (reader.LocalName.Equals("assets", StringComparison.CurrentCultureIgnoreCase))
 								return ret;
 							break;
 						}
@@ -1164,7 +1166,7 @@ namespace solrilin.minicooper.model
 						}
 						case XmlNodeType.EndElement:
 						{
-							if (reader.LocalName == "zones")
+							if (reader.LocalName.Equals("zones", StringComparison.CurrentCultureIgnoreCase))
 								return ret;
 							break;
 						}
@@ -1208,7 +1210,7 @@ namespace solrilin.minicooper.model
 						}
 						case XmlNodeType.EndElement:
 						{
-							if (reader.LocalName == "taggroups")
+							if (reader.LocalName.Equals("taggroups", StringComparison.CurrentCultureIgnoreCase))
 								return ret;
 							break;
 						}
