@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using solrilin.minicooper.model;
+using solrilin.minicooper.reader;
 using Xunit;
 
 namespace MobileTrakLite.Tests
@@ -52,6 +53,17 @@ namespace MobileTrakLite.Tests
         }
 
         [Fact]
+        public void AFlagClearsOnTheThirdFalseReading()
+        {
+            // A tag built from a sighting with motion counts down like one that saw it later.
+            Tag t = new Tag(new TagEvent { Id = "00000001", Group = "ONE", Motion = true });
+            Assert.False(t.setMotion(false));
+            Assert.False(t.setMotion(false));
+            Assert.True(t.setMotion(false));
+            Assert.False(t.Motion);
+        }
+
+        [Fact]
         public void ConfigurationAddAndDeleteRules()
         {
             Tag a = new Tag("0001", "G"), same = new Tag("0001", "G"), other = new Tag("0002", "G");
@@ -73,7 +85,9 @@ namespace MobileTrakLite.Tests
             Zone yard = c.Zones[1];
             c.deleteZone(yard);                                      // the signpost stays with the zone it names
             Assert.Equal("Dock", ((Zone)c.ZoneHash["012"]).Name);
-            Assert.Throws<ArgumentException>(() => c.addZone(new Zone("Gate", "012")));
+            c.addZone(new Zone("Gate", "012"));                      // a named signpost keeps its zone, as in an import
+            Assert.Equal("Dock", ((Zone)c.ZoneHash["012"]).Name);
+            Assert.Equal(3, c.Zones.Count);
             c.clearTags();
             Assert.Empty(c.TagHash);
         }

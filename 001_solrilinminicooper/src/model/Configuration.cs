@@ -171,10 +171,9 @@ namespace solrilin.minicooper.model
 			if( !_zones.Contains( z ) )
 			{
 				_zones.Add( z );
-				if( z.RlVal != "" )
+				// As in the constructor, for duplicate RlVal values the hash keeps the first zone.
+				if( z.RlVal != "" && !_zoneHash.Contains( z.RlVal ) )
 				{
-					// Unlike the constructor, this does not check for an existing RlVal, so a
-					// duplicate RlVal makes Hashtable.Add throw.
 					_zoneHash.Add( z.RlVal, z );
 				}
 			}

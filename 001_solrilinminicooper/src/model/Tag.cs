@@ -97,24 +97,25 @@ namespace solrilin.minicooper.model
 				setSignPost(te.SignPost);
 			}
 			_uid=s.GetHashCode();
-			_hasLowBattery=te.LowBattery;
-			_hasMotion=te.Motion;
-			_hasPanic=te.Panic;
-			_hasTamper=te.Tamper;
-            _hasDoor = te.Door;
+			// The setters arm each raised flag's three-reading countdown.
+			setLowBattery(te.LowBattery);
+			setMotion(te.Motion);
+			setPanic(te.Panic);
+			setTamper(te.Tamper);
+            setDoor(te.Door);
 			this._enabled=true;
 			_highTemp=te.HighTemp;
 			_lowTemp=te.LowTemp;
             _highPressure = te.HighPressure;
             _lowPressure = te.LowPressure;
-			_hasSensorLowBattery=te.SensorLowBattery;
+			setSensorLowBattery(te.SensorLowBattery);
             _highHum = te.HighHum;
             _lowHum = te.LowHum;
-            _hasDryContact = te.DryContact;
+            setDryContact(te.DryContact);
             _highSignPost = te.HighSignPost;
             _lowSignPost = te.LowSignPost;
-			_hasFluid=te.Fluid;
-			_hasFluidDisconnect=te.FluidDisconnect;
+			setFluid(te.Fluid);
+			setFluidDisconnect(te.FluidDisconnect);
 		}
 
         public bool NeedUpdate 
@@ -779,12 +780,14 @@ namespace solrilin.minicooper.model
 				_assetName=r.ReadString();
 				_description=r.ReadString();
 				this._uid=r.ReadInt32();
-				_hasMotion=r.ReadBoolean();
-				_hasTamper=r.ReadBoolean();
-				_hasPanic=r.ReadBoolean();
-				_hasLowBattery=r.ReadBoolean();
-				_hasDoor=r.ReadBoolean();
+				// The setters arm the countdowns, which are not part of the record.
+				setMotion(r.ReadBoolean());
+				setTamper(r.ReadBoolean());
+				setPanic(r.ReadBoolean());
+				setLowBattery(r.ReadBoolean());
+				setDoor(r.ReadBoolean());
 				this._signpost=r.ReadString();
+				_signpostCount=3;
 				this._ssid=r.ReadInt32();
 				this._zoneId=r.ReadInt32();
 				this._lastBeacon=r.ReadInt64();
