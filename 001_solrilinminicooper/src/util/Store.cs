@@ -91,7 +91,8 @@ namespace solrilin.minicooper.util
 
 		/// <summary>
 		/// Returns at once when no file exists. Reader info and options are then fresh defaults,
-		/// and the lists keep whatever they held before.
+		/// and the lists keep whatever they held before. Returns 0, or non-zero when a section
+		/// failed to load.
 		/// </summary>
 		public int deserialize()
 		{
@@ -124,37 +125,38 @@ namespace solrilin.minicooper.util
 				failures <<= 1;
 				br = loadReaderInfo(br);
 
-				failures <<= 1;
+				failures = (failures << 1) | (br == null ? 1 : 0);
 
 				if (br != null)
 				{
 					br = loadOptions(br);
-					failures <<= 1;
+					failures = (failures << 1) | (br == null ? 1 : 0);
 				}
 				if (br != null)
 				{
 					br = loadTags(br);
-					failures = 1;
+					failures = (failures << 1) | (br == null ? 1 : 0);
 				}
 				if (br != null)
 				{
 					br = loadZones(br);
-					failures <<= 1;
+					failures = (failures << 1) | (br == null ? 1 : 0);
 				}
 				if (br != null)
 				{
 					br = loadGroups(br);
-					failures <<= 1;
+					failures = (failures << 1) | (br == null ? 1 : 0);
 				}
 				if (br != null)
 				{
 					br = loadReaders(br);
-					failures <<= 1;
+					failures = (failures << 1) | (br == null ? 1 : 0);
 				}
 			}
 			catch (EndOfStreamException ex)
 			{
 				Console.WriteLine("{0} caught and ignored. Using default values.", ex.GetType().Name);
+				failures |= 1;
 			}
 			finally
 			{
@@ -166,7 +168,8 @@ namespace solrilin.minicooper.util
 		}
 		/// <summary>
 		/// Writes sections in the exact order deserialize reads them. Any change to one side needs
-		/// the same change to the other.
+		/// the same change to the other. Returns 0, or non-zero when the file could not be written
+		/// whole.
 		/// </summary>
 		public int serialize()
 		{
@@ -185,37 +188,38 @@ namespace solrilin.minicooper.util
 
 				failures <<= 1;
 				bw = saveReaderInfo(bw);
-				failures <<= 1;
+				failures = (failures << 1) | (bw == null ? 1 : 0);
 
 				if (bw != null)
 				{
 					bw = saveOptions(bw);
-					failures <<= 1;
+					failures = (failures << 1) | (bw == null ? 1 : 0);
 				}
 				if (bw != null)
 				{
 					bw = saveTags(bw);
-					failures = 1;
+					failures = (failures << 1) | (bw == null ? 1 : 0);
 				}
 				if (bw != null)
 				{
 					bw = saveZones(bw);
-					failures <<= 1;
+					failures = (failures << 1) | (bw == null ? 1 : 0);
 				}
 				if (bw != null)
 				{
 					bw = saveGroups(bw);
-					failures <<= 1;
+					failures = (failures << 1) | (bw == null ? 1 : 0);
 				}
 				if (bw != null)
 				{
 					bw = saveReaders(bw);
-					failures <<= 1;
+					failures = (failures << 1) | (bw == null ? 1 : 0);
 				}
 			}
 			catch (Exception ex)
 			{
 				Console.WriteLine("{0} caught and ignored. {1}: {2}", ex.GetType().Name, ex.StackTrace, ex.Message);
+				failures |= 1;
 			}
 			finally
 			{
