@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using solrilin.minicooper.model;
 using solrilin.minicooper.reader;
+using solrilin.minicooper.util;
 using Xunit;
 
 namespace MobileTrakLite.Tests
@@ -135,6 +136,35 @@ namespace MobileTrakLite.Tests
                     Assert.Null(run.last("00000003"));
                 }
             }
+        }
+
+        [Fact]
+        public void StopsTheStreamWhileATagIsParsed()
+        {
+            using (ReaderStandIn standIn = new ReaderStandIn("H,00000001,GONE,S80,P0", "H,00000002,GONE,S80,P0"))
+            using (EngineRun run = new EngineRun(standIn.Port, config(new[] { "ONE", "00A" }, new Tag("00000001", "ONE"), new Tag("00000002", "ONE")), false, true))
+            {
+                // The list is closed while the parser is between the two lines of one read.
+                Thread stop = null;
+                run.Engine.ReaderTagEvent += t => { if (stop == null) { stop = new Thread(run.Engine.stopStream); stop.Start(); Thread.Sleep(200); } };
+                ProgramTests.waitUntil(() => stop != null);
+                stop.Join();
+                ProgramTests.waitUntil(() => !run.Engine.IsStreamOn && !run.Engine.IsReadingTags);
+            }
+        }
+
+        [Fact]
+        public void AFullQueueDropsItsOldestItem()
+        {
+            CircularQueue q = new CircularQueue(2);
+            q.add("a");
+            q.add("b");
+            q.add("c");
+            Assert.Equal(2, q.Count);
+            Assert.Equal("c", q.peekLast());
+            Assert.Equal("b", q.remove());
+            Assert.Equal("c", q.remove());
+            Assert.Null(q.remove());
         }
 
         [Fact]

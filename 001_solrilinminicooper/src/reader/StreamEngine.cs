@@ -192,15 +192,6 @@ namespace solrilin.minicooper.reader
     /// </summary>
     public void stopStream()
     {
-      // The mutex is taken and then closed before the thread is signalled. Closing a mutex that is
-      // still owned leaves it abandoned for other waiters.
-      if (_mutexTags != null)
-      {
-        _mutexTags.WaitOne();
-        _mutexTags.Close();
-        _mutexTags = null;
-      }
-
       if (!_runStreamer)
       {
         return;
@@ -211,6 +202,14 @@ namespace solrilin.minicooper.reader
         // The streamer gets up to 500 ms to finish its shutdown steps. It is not aborted here,
         // unlike the parser.
         _inputStream.Join(500);
+      }
+      // The mutex is taken and closed only once the streamer, which stops the parser on its way
+      // out, has ended; a streamer still busy leaves it to cleanupStream.
+      if (_mutexTags != null && (_inputStream == null || !_inputStream.IsAlive))
+      {
+        _mutexTags.WaitOne();
+        _mutexTags.Close();
+        _mutexTags = null;
       }
     }
 
@@ -905,10 +904,16 @@ namespace solrilin.minicooper.reader
             _reader.sendLineCR("M,0",200);
             _reader.disconnect();
           }
-          _reader.setCurrentDevice(getNewDevice());
-          // The pending selection is cleared only after it has been applied. This keeps
-          // getNewDevice non-null until the switch is done.
-          setNewDevice(null);
+          ReaderInfo chosen = getNewDevice();
+          _reader.setCurrentDevice(chosen);
+          // The pending selection is cleared only after it has been applied, and only if no other
+          // device was chosen meanwhile. This keeps getNewDevice non-null until the switch is done.
+          _mutexDevice.WaitOne();
+          if (_newDeviceInfo == chosen)
+          {
+            _newDeviceInfo = null;
+          }
+          _mutexDevice.ReleaseMutex();
           if (!firstTime)
           {
             _readerStatusEvent(_readerStatus);
@@ -1322,7 +1327,8 @@ namespace solrilin.minicooper.reader
       bool reqVersion = false;
 
       // V and VV are requested only while those versions are still empty, so after the first
-      // answers this adds only "DD".
+      // answers this adds only "DD", and on a full check YB or ":ver" while their answers are
+      // still missing.
       if (_readerStatus.Version == null || _readerStatus.Version.Length <= 0)
       {
         reqVersion = true;
@@ -1339,9 +1345,8 @@ namespace solrilin.minicooper.reader
       {
         if (_readerStatus.MacAddress == null || _readerStatus.MacAddress.Length <= 0)
         {
-          // YB and ":ver" can only be queued on a pass that also requested V, while Version is
-          // still empty.
-          if (reqVersion && _readerStatus.Version.IndexOf("BT") >= 0)
+          // YB and ":ver" are queued once the version that tells whether they apply is known.
+          if (!reqVersion && _readerStatus.Version.IndexOf("BT") >= 0)
           {
             _commandQueue.add("YB");
           }
@@ -1352,7 +1357,7 @@ namespace solrilin.minicooper.reader
       {
         if (_readerStatus.UbicomVersion == null || _readerStatus.UbicomVersion.Length <= 0)
         {
-          if (reqVersion && _readerStatus.Version.IndexOf("F") >= 0)
+          if (!reqVersion && _readerStatus.Version.IndexOf("F") >= 0)
           {
             _commandQueue.add(":ver");
           }

@@ -75,8 +75,8 @@ namespace solrilin.minicooper.util
 			if(!Full) {
 				_data[_writeIndex] = item;
                 _items++;
-				// Full is set once the next write slot would reach the read slot, so the queue
-				// holds at most size - 1 items before it counts as full.
+				// Full is set once the next write slot would reach the read slot, that is when the
+				// queue holds size items.
 				_full = ((_writeIndex + 1) % _size == _readIndex ? true : false);
 				_empty = (_empty == true ? false : _empty );
 				_writeIndex = advance(_writeIndex);
@@ -84,16 +84,12 @@ namespace solrilin.minicooper.util
 			}
 			else {
 				if(_overwrite) {
-					// When overwriting, the read position jumps to the write slot, so the item in
-					// it is lost and reading restarts at the newest data.
-					_readIndex = _writeIndex;
+					// When overwriting, the new item takes the slot of the oldest one, and the read
+					// position moves on with the write position to the next oldest. The queue stays
+					// full and Count stays at Capacity.
 					_data[_writeIndex] = item;
-					// Count goes up even when an item is overwritten, so it can grow past
-					// Capacity.
-					_items++;
-					_full = ((_writeIndex + 1) % _size == _readIndex ? true : false);
-					_empty = (_empty == true ? false : _empty );
 					_writeIndex = advance(_writeIndex);
+					_readIndex = _writeIndex;
 		            retValue = true;
 				}
 			}
