@@ -13,6 +13,7 @@ namespace MobileTrakLite.Tests
             reader.setReaderStatus(new ReaderStatus());
             reader.setCurrentDevice(new ReaderInfo(DeviceType.bluetooth, StackType.Microsoft, "Mini", new byte[] { 1, 2, 3, 4, 5, 6 }, "COM5"));
             Assert.IsType<BluetoothReader>(reader.CurrentDevice);
+            Assert.True(reader.isSameReader(new ReaderInfo(DeviceType.bluetooth, StackType.Microsoft, "Mini", new byte[] { 1, 2, 3, 4, 5, 6 }, "COM5")));
             // This machine has no Bluetooth socket.
             Assert.Equal(-2, reader.connect());
 

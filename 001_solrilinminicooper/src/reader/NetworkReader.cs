@@ -34,7 +34,7 @@ namespace solrilin.minicooper.reader
 
 			try
 			{
-				if( _socket != null && _socket.Connected )
+				if( _socket != null )
 				{
 					close();
 				}
@@ -90,19 +90,26 @@ namespace solrilin.minicooper.reader
 		{
 			long ret = 0;
 
-			if( _socket != null && _socket.Connected )
+			if( _socket != null )
 			{
 				try
 				{
-					_socket.Shutdown( SocketShutdown.Both );
-					_socket.Close();
-					_socket = null;
+					// A socket the peer dropped is only closed.
+					if( _socket.Connected )
+					{
+						_socket.Shutdown( SocketShutdown.Both );
+					}
 					_state = DeviceState.stopped;
 					ret = 1;
 				}
 				catch( Exception )
 				{
 					ret = -1;
+				}
+				finally
+				{
+					_socket.Close();
+					_socket = null;
 				}
 			}
 			

@@ -25,12 +25,11 @@ namespace solrilin.minicooper.reader
         }
 
         /// <summary>
-        /// Copies into a new array built from the target's list, not into the target collection
-        /// itself, so the target is left unchanged.
+        /// Inserts the readers into the target collection at index; the target grows to take them.
         /// </summary>
         public void CopyTo(RFReaderCollection array, int index)
         {
-            devices.CopyTo(array.devices.ToArray(), index);
+            array.devices.InsertRange(index, devices);
         }
 
         public int Count

@@ -150,8 +150,9 @@ namespace solrilin.minicooper.reader {
     }
 
     /// <summary>
-    /// Returns false when no device is open. The name and address comparisons ignore case. The last
-    /// group treats one side having a Bluetooth address and the other not as different readers.
+    /// Returns false when no device is open. The name and address comparisons ignore case, and
+    /// Bluetooth addresses are compared byte by byte. The last group treats one side having a
+    /// Bluetooth address and the other not as different readers.
     /// </summary>
     public bool isSameReader(ReaderInfo ri) {
       bool same = true;
@@ -160,7 +161,7 @@ namespace solrilin.minicooper.reader {
           (!_currentDevice.Name.Equals(ri.Name, StringComparison.InvariantCultureIgnoreCase)) ||
           (!_currentDevice.Address.Equals(ri.Address, StringComparison.InvariantCultureIgnoreCase)) ||
           (_currentDevice.DeviceType!=ri.DeviceType) ||
-          ((_currentDevice.BdAddr!=null && ri.BdAddr!=null && !_currentDevice.Equals(ri.BdAddr)) ||
+          ((_currentDevice.BdAddr!=null && ri.BdAddr!=null && BitConverter.ToString(_currentDevice.BdAddr)!=BitConverter.ToString(ri.BdAddr)) ||
           (_currentDevice.BdAddr!=null && ri.BdAddr==null) ||
           (_currentDevice.BdAddr==null && ri.BdAddr!=null)))
       {
@@ -851,9 +852,9 @@ namespace solrilin.minicooper.reader {
                   }
                   // If portName is empty, don't bother
                   if (portName.Length==0) {
-                    // This continue skips the Close below; the key stays in regDev and is
-                    // overwritten on the next pass, leaving it to the finally block only if it is
-                    // still the last one opened.
+                    // The key is closed here, as the continue skips the Close below.
+                    regDev.Close();
+                    regDev = null;
                     continue;
                   }
                   // Create the port
@@ -970,8 +971,10 @@ namespace solrilin.minicooper.reader {
                     // Most likely it is not paired, i.e. authenticated, so do not create the port
                     // connect() will fail ...
                     if (serviceName.Length==0 || deviceKey.Length==0 || portName.Length==0) {
-                      // An entry is skipped when the key, the name or the port is missing;
-                      // continue also skips closing regDev here.
+                      // An entry is skipped when the key, the name or the port is missing; its
+                      // key is closed first, as the continue skips the Close below.
+                      regDev.Close();
+                      regDev = null;
                       continue;
                     }
                     // Populate port info

@@ -95,7 +95,8 @@ namespace solrilin.minicooper.reader
 				}
 				_state = (result >= 2) ? DeviceState.stopped : DeviceState.unknown;
 			}
-			return 1;
+			// Close throwing leaves result at 1, which is a failure.
+			return (result == 1) ? 0 : 1;
 		}
 
 		/// <summary>
@@ -161,7 +162,7 @@ namespace solrilin.minicooper.reader
 					else {
 						const int MAX_CHARS = 10000;
 						byte[] buf = new Byte[MAX_CHARS];
-						int i_size = MAX_CHARS;
+						int i_size = length;
 						int i_count = length;
 						int i_total = 0;
 						int i_read;
@@ -179,8 +180,7 @@ namespace solrilin.minicooper.reader
 							// add the number of character recieved to the data string.
 							data = data + System.Text.Encoding.ASCII.GetString(buf,0,i_read);
 							i_total += i_read;
-							// After the first read, later reads ask for whatever room is left in
-							// the 10000 limit, not for what remains of length.
+							// Later reads ask for what remains of length, at most MAX_CHARS.
 							i_count = i_size - i_total;
 							if(i_count > MAX_CHARS) {
 								i_count = MAX_CHARS;
@@ -236,7 +236,7 @@ namespace solrilin.minicooper.reader
 							sData = _leftOver.ToString();
 							_leftOver.Remove(0,_leftOver.Length);
 						}
-						int pos;
+						int pos = -1;
 						const int MAX_CHARS = 2000;
 						byte[] buf = new Byte[MAX_CHARS];
 						int i_size = MAX_CHARS;
@@ -267,6 +267,8 @@ namespace solrilin.minicooper.reader
 						}
 						end = DateTime.Now.Ticks - start;
 						} // end while
+						// A part line without its \r is kept for the next call.
+						if(pos < 0) _leftOver.Append(sData);
 					}
 				}
 			} 

@@ -30,14 +30,14 @@ namespace solrilin.minicooper.reader
 
 		/// <summary>
 		/// Returns 1 when connected, or -2 on timeout, a bad address or any other error. An
-		/// existing connected socket is closed first, so each call starts a fresh connection.
+		/// existing socket is closed first, so each call starts a fresh connection.
 		/// </summary>
 		public override Int64 open()
 		{
 			Int64 ret = 0;
 			try
 			{   
-				if (_socket != null && _socket.Connected)
+				if (_socket != null)
 					close();
 				_socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream,
 					ProtocolType.Tcp);
@@ -90,21 +90,25 @@ namespace solrilin.minicooper.reader
 		public override Int64 close()
 		{
 			Int64 ret = 0;
-			// Only a connected socket is shut down. Without one, 0 is returned and the state is
-			// unchanged. Returns 1 on success, or -1 if shutdown or close throws.
-			if (_socket != null && _socket.Connected)
+			// Only a connected socket is shut down, but any socket is closed. Without one, 0 is
+			// returned and the state is unchanged. Returns 1 on success, or -1 if shutdown throws.
+			if (_socket != null)
 			{
 				try
 				{
-					_socket.Shutdown(SocketShutdown.Both);
-					_socket.Close();
-					_socket = null;
+					if (_socket.Connected)
+						_socket.Shutdown(SocketShutdown.Both);
 					_state = DeviceState.stopped;
 					ret = 1;
 				}
 				catch (Exception) 
 				{
 					ret = -1;
+				}
+				finally
+				{
+					_socket.Close();
+					_socket = null;
 				}
 			}
 			return ret;
@@ -380,7 +384,16 @@ namespace solrilin.minicooper.readerwm
                         ProtocolType.Ggp);
                 
                 Microsoft.WindowsMobile.SharedSource.Bluetooth.BluetoothEndPoint endPoint = new Microsoft.WindowsMobile.SharedSource.Bluetooth.BluetoothEndPoint(_info.BdAddr, guid);
-                socket.Connect( endPoint );
+                try
+                {
+                    socket.Connect( endPoint );
+                }
+                catch
+                {
+                    // A socket that did not connect is closed before the error is handled.
+                    socket.Close();
+                    throw;
+                }
                 // The stream owns the socket, so closing the stream also closes the socket.
                 _networkStream = new NetworkStream( socket, true );
 			}
@@ -700,14 +713,23 @@ namespace Microsoft.WindowsMobile.SharedSource.Bluetooth
         /// <returns></returns>
         public NetworkStream Connect(Guid serviceGuid)
         {
-            // The returned stream owns the socket. Connect failures are thrown to the caller.
+            // The returned stream owns the socket. Connect failures close the socket and are
+            // thrown to the caller.
             Socket s = new Socket(
                 (AddressFamily)32,
                 SocketType.Stream,
                 ProtocolType.Ggp);
 
             BluetoothEndPoint ep = new BluetoothEndPoint(this, serviceGuid);
-            s.Connect(ep);
+            try
+            {
+                s.Connect(ep);
+            }
+            catch
+            {
+                s.Close();
+                throw;
+            }
             return new NetworkStream(s, true);
         }
     }

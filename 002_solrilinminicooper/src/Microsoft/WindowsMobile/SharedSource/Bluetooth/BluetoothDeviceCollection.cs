@@ -40,15 +40,14 @@ namespace Microsoft.WindowsMobile.SharedSource.Bluetooth
 		}
 
 		/// <summary>
-		/// Copies the elements of the collection to an
-		/// System.Array, starting at a particular System.Array index.
+		/// Copies the elements of the collection into another collection, which grows to take
+		/// them, starting at a particular index.
 		/// </summary>
-		/// <param name="array">The System.Array that is the destination of the elements copied from collection. 
-		/// The System.Array must have zero-based indexing.</param>
+		/// <param name="array">The collection that is the destination of the elements copied from collection.</param>
 		/// <param name="index">The zero-based index in array at which copying begins.</param>
 		public void CopyTo(BluetoothDeviceCollection array, int index)
 		{
-			this.devices.CopyTo(array.devices.ToArray(), index);
+			array.devices.InsertRange(index, this.devices);
 		}
 
 		/// <summary>
