@@ -60,6 +60,11 @@ namespace solrilin.minicooper.ui {
                 {
                     components.Dispose();
                 }
+                // The splash image is released with the form.
+                if (this._pictureBox.Image != null)
+                {
+                    this._pictureBox.Image.Dispose();
+                }
             }
             base.Dispose( disposing );
         }

@@ -843,6 +843,7 @@ namespace solrilin.minicooper.ui {
 		            this.updateTag( tag );
 		        }
 		    }
+		    add.Dispose();
 		}
 
 		private void zoneMenuItem_Click(object sender, System.EventArgs e) {
@@ -865,6 +866,7 @@ namespace solrilin.minicooper.ui {
 		            this.updateTag( tag );
 		        }
 		    }
+		    dialog.Dispose();
 		}
 	}
 }

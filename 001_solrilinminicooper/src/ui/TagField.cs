@@ -516,18 +516,16 @@ namespace solrilin.minicooper.ui
 	internal class RfCheckBox : CheckBox
 	{
 		/// <summary>
-		/// Up and Down are kept as input keys and raised as KeyDown, so the parent can move between
-		/// rows instead of letting the focus leave the checkbox.
+		/// Up and Down are kept as input keys, so normal dispatch raises them once as KeyDown and
+		/// the parent can move between rows instead of letting the focus leave the checkbox.
 		/// </summary>
 		protected override bool IsInputKey(Keys key)
 		{
 			switch (key)
 			{
 				case Keys.Up:
-					OnKeyDown(new KeyEventArgs(Keys.Up));
 					return true;
 				case Keys.Down:
-					OnKeyDown(new KeyEventArgs(Keys.Down));
 					return true;
 			}
 			return base.IsInputKey(key);

@@ -153,8 +153,9 @@ namespace solrilin.minicooper.ui
             _assetNameLabel.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.AssetNameLabel + ":";
             _tagIdLabel.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.TagIdLabel + ":";
             _groupLabel.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.GroupIdsLabel + ":";
-            // A null group list shows a message and calls Close. Otherwise each group's Id becomes
-            // one combo entry, in list order.
+            // A null group list shows a message and closes the dialog as soon as it is shown, so
+            // the caller's ShowDialog returns Cancel. Otherwise each group's Id becomes one combo
+            // entry, in list order.
             if (groups != null)
             {
                 foreach (model.Group g in groups)
@@ -164,7 +165,7 @@ namespace solrilin.minicooper.ui
             else
             {
                 MessageBox.Show(MobileTrakLite.solrilin.minicooper.localisation.Resource1.NoTagGroupInfoMsg);
-                Close();
+                Load += delegate { Close(); };
             }
             
         }

@@ -113,6 +113,7 @@ namespace solrilin.minicooper.ui
                     _label.Text += MobileTrakLite.solrilin.minicooper.localisation.Resource1.NoGroupsMessage;
 				}
 			}
+			dlg.Dispose();
 		}
 
 		/// <summary>

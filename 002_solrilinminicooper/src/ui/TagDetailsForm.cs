@@ -460,6 +460,7 @@ namespace solrilin.minicooper.ui
                     updateTag(this.tag);
                 }
             }
+            dlg.Dispose();
         }
 
         private void zoneMenuItem_Click(object sender, System.EventArgs e)
@@ -487,6 +488,7 @@ namespace solrilin.minicooper.ui
                     updateTag(this.tag);
                 }
             }
+            dlg.Dispose();
         }
 
         /// <summary>
@@ -518,6 +520,7 @@ namespace solrilin.minicooper.ui
                 {
                     components.Dispose();
                 }
+                inputPanel1.Dispose();
             }
             base.Dispose(disposing);
         }

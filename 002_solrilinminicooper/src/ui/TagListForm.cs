@@ -415,10 +415,10 @@ namespace solrilin.minicooper.ui {
 				this._statusPanel.Enabled = false;
 				this._tagListPanel.Size = this.ClientSize;
 			}
-			// The list size was just reset, so the 80-pixel soft-keyboard shift is applied again
-			// while the input panel is up.
+			// The list size was just reset, so its 80-pixel soft-keyboard shift is applied again
+			// while the input panel is up; the status bar is already raised.
 			if(this.inputPanel1.Enabled){
-                this.inputPanel1_EnabledChanged(null,null);
+                this._tagListPanel.Height = this._tagListPanel.ClientSize.Height - 80;
 			}
 		}
         /// <summary>
@@ -585,6 +585,9 @@ namespace solrilin.minicooper.ui {
 				}else{
 					tag = (Tag)this._tagListHash[key];
 				}
+            }
+            if(tag == null){
+                tag = new Tag(t);
             }
             this.updateTag(tag,t);
         }
@@ -813,6 +816,7 @@ namespace solrilin.minicooper.ui {
             if(form.ShowDialog() == DialogResult.OK) {
                 this.setOptions(form.getOptions());
             }
+            form.Dispose();
         }
 
         /// <summary>
@@ -824,6 +828,7 @@ namespace solrilin.minicooper.ui {
             if(tag != null) {
 	            this._detailsForm = new TagDetailsForm(tag, _configuration, this._sound, this._options);
 	            this._detailsForm.ShowDialog();
+	            this._detailsForm.Dispose();
     	        this._detailsForm = null;
             }else{
             	// The "no item selected" message appears only when there are rows to choose from.
@@ -840,6 +845,7 @@ namespace solrilin.minicooper.ui {
                 if(form.ShowDialog() == DialogResult.OK) {
                     tag.Description = form.Description;
                 }
+                form.Dispose();
             }else{
             	if(this._tagList != null && this._tagList.Count > 0){
             		MessageBox.Show(Resource1.NoItemSelectedMsg);
@@ -863,6 +869,7 @@ namespace solrilin.minicooper.ui {
 	                    this.RefreshLayout(true,this._options);
 	                }
                 }
+                form.Dispose();
             }else{
             	if(this._tagList != null && this._tagList.Count > 0){
             		MessageBox.Show(Resource1.NoItemSelectedMsg);
@@ -906,34 +913,37 @@ namespace solrilin.minicooper.ui {
 		/// inventory mode.
 		/// </summary>
 		private void deleteTags(Tag tag, bool deleteAll) {
-            if(tag != null) {
-                for(int i=0;i < this._tagList.Count; i++){
-                    if(this._tagList[i] == tag) {
-                        this._engine.addDeletedTag(tag);
-                        this._tagList.RemoveAt(i);
-						String key = tag.Id + tag.Group;
-						if( key.Length > 0 && this._tagListHash.Contains(key)){
-							this._tagListHash.Remove(key);
-						}
-                        this._tagListPanel.Controls.RemoveAt(i);
-					    // The rows below the removed one move up to close the gap.
-					    this.ResetTagFieldPlacement();
-                    	break;
-	                }
-				}
-				if(!this._inventoryMode){
-					this._configuration.deleteTag(tag);
-				}
-            }else if(deleteAll) {
-            	foreach(Tag t in this._tagList){
-            		this._engine.addDeletedTag(t);
-            	}
-                this._tagList.Clear();
-				this._tagListHash.Clear();
-                this._tagListPanel.Controls.Clear();
-				if(!this._inventoryMode){
-					this._configuration.clearTags();
-				}
+            // The timer thread sorts the list under the same lock.
+            lock(this){
+                if(tag != null) {
+                    for(int i=0;i < this._tagList.Count; i++){
+                        if(this._tagList[i] == tag) {
+                            this._engine.addDeletedTag(tag);
+                            this._tagList.RemoveAt(i);
+							String key = tag.Id + tag.Group;
+							if( key.Length > 0 && this._tagListHash.Contains(key)){
+								this._tagListHash.Remove(key);
+							}
+                            this._tagListPanel.Controls.RemoveAt(i);
+						    // The rows below the removed one move up to close the gap.
+						    this.ResetTagFieldPlacement();
+                        	break;
+		                }
+					}
+					if(!this._inventoryMode){
+						this._configuration.deleteTag(tag);
+					}
+                }else if(deleteAll) {
+                	foreach(Tag t in this._tagList){
+                		this._engine.addDeletedTag(t);
+                	}
+                    this._tagList.Clear();
+					this._tagListHash.Clear();
+                    this._tagListPanel.Controls.Clear();
+					if(!this._inventoryMode){
+						this._configuration.clearTags();
+					}
+                }
             }
             this.updateAssetCount();
         }
