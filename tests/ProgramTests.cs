@@ -166,6 +166,9 @@ namespace MobileTrakLite.Tests
                 waitUntil(() => forklift.Motion && cart.ZoneName == "Dock" && fridge.Temp == 25.0);
                 Assert.Equal("Online", run.statusText());
                 Assert.Equal(80, forklift.SSID);
+                // A sighting of a tag no longer configured, as the engine may still hand on
+                // after a delete, is taken without error.
+                form.onReaderTagEvent(new TagEvent { Id = "00001009", Group = "MOTION", SSI = 80 });
             }
         }
     }
