@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -261,6 +262,21 @@ namespace MobileTrakLite.Tests
                 ProgramTests.waitUntil(() => !UI.get(list, () => r.Controls.OfType<ImageControl>().Any()));
                 run.close();
             }
+        }
+
+        [Fact]
+        public void TheSignalBarsFollowTheEnabledState()
+        {
+            SignalField f = new SignalField();
+            f.setStrength(80);
+            // A point inside the first bar of the picture that OnPaint copies to the screen.
+            Func<int> bar = () => ((Bitmap)typeof(SignalField).GetField("_backBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).GetPixel(3, 29).ToArgb();
+            int lit = bar();
+            f.Enabled = false;
+            Assert.Equal(Color.White.ToArgb(), bar());
+            f.Enabled = true;
+            Assert.Equal(lit, bar());
+            Assert.NotEqual(Color.White.ToArgb(), lit);
         }
 
         [Fact]

@@ -194,6 +194,8 @@ namespace solrilin.minicooper.ui
 
 				pe.Graphics.FillRectangle(gradFront, rcGrad);
 				pe.Graphics.FillRectangle(gradBack, rcGradMirror);
+				gradFront.Dispose();
+				gradBack.Dispose();
 
 				for(int cbar = 0; cbar < bars; ++cbar) 
 				{
@@ -225,7 +227,13 @@ namespace solrilin.minicooper.ui
 				// Text sits 5 pixels left of the nub, measured so it ends there whatever its
 				// width.
 				pe.Graphics.DrawString(str, fnt, brText, rcNub.Left - sz.Width - 5, -2);
+				fnt.Dispose();
+				brText.Dispose();
 			}
+			pen.Dispose();
+			penNub.Dispose();
+			penHacks.Dispose();
+			brNub.Dispose();
 		}
 	}
 }

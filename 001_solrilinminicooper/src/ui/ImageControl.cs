@@ -42,6 +42,8 @@ namespace solrilin.minicooper.ui
                 _image.Width, _image.Height,
                 GraphicsUnit.Pixel,
                 imageAttributes);
+            b.Dispose();
+            imageAttributes.Dispose();
         }
 
         protected override void OnPaintBackground(PaintEventArgs e)

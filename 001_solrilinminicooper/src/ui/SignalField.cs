@@ -175,6 +175,8 @@ namespace solrilin.minicooper.ui
 				erasePen.Dispose();
 				b.Dispose();
 				border.Dispose();
+				numFont.Dispose();
+				bw.Dispose();
 				g.Dispose();
 			}
 			// Update only repaints areas already marked dirty, so callers invalidate afterwards
@@ -194,12 +196,14 @@ namespace solrilin.minicooper.ui
 		}
 
 		/// <summary>
-		/// overriden event to handle a change in enabled state
+		/// overriden event to handle a change in enabled state: the back buffer is redrawn in
+		/// the new state
 		/// </summary>
 		/// <param name="e"></param>
 		protected override void OnEnabledChanged(EventArgs e)
 		{
 			base.OnEnabledChanged (e);
+			setStrength(_signalValue);
 			Invalidate();
 		}
 

@@ -75,18 +75,20 @@ namespace solrilin.minicooper.util
 
 		public bool addSoundBytes( string path, int index )
 		{
-			Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream( path );
-			if( s != null )
+			using( Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream( path ) )
 			{
-				if( index >= 0 && index < 10 )
+				if( s != null )
 				{
-					_soundBytes[index] = new byte[s.Length];
-					if( _soundBytes[index] != null )
+					if( index >= 0 && index < 10 )
 					{
-						// One Read call is assumed to fill the whole buffer; the resource length
-						// must fit in an int.
-						s.Read( _soundBytes[index], 0, ( int )s.Length );
-						return true;
+						_soundBytes[index] = new byte[s.Length];
+						if( _soundBytes[index] != null )
+						{
+							// One Read call is assumed to fill the whole buffer; the resource length
+							// must fit in an int.
+							s.Read( _soundBytes[index], 0, ( int )s.Length );
+							return true;
+						}
 					}
 				}
 			}
@@ -95,14 +97,16 @@ namespace solrilin.minicooper.util
 
 		public bool addAlertBytes( string path )
 		{
-			Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream( path );
-			if( s != null )
+			using( Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream( path ) )
 			{
-				_alertBytes = new byte[s.Length];
-				if( _alertBytes != null )
+				if( s != null )
 				{
-					s.Read( _alertBytes, 0, ( int )s.Length );
-					return true;
+					_alertBytes = new byte[s.Length];
+					if( _alertBytes != null )
+					{
+						s.Read( _alertBytes, 0, ( int )s.Length );
+						return true;
+					}
 				}
 			}
 			return false;
@@ -170,11 +174,18 @@ namespace solrilin.minicooper.util
 		public void play( Pitch pitch, int octave, int duration )
 		{
 			uint pch = ( uint )pitch;
-			// Pitches are given for octave 7; each octave lower halves the frequency, e.g. A
-			// (3520) at octave 4 gives 3520 >> 3 = 440 Hz. Octaves above 7 make the shift count
-			// negative.
-			pch >>= ( 7 - octave );		// adjust the output to the specified octave
-			Console.Beep( ( int )pch, duration );
+			// Pitches are given for octave 7; each octave lower halves the frequency and each
+			// octave higher doubles it, e.g. A (3520) at octave 4 gives 3520 >> 3 = 440 Hz.
+			if( octave > 7 )
+				pch <<= ( octave - 7 );
+			else
+				pch >>= ( 7 - octave );		// adjust the output to the specified octave
+			// A rest, or a pitch outside the 37 to 32767 Hz that Console.Beep sounds, is silence
+			// for the duration.
+			if( pch >= 37 && pch <= 32767 )
+				Console.Beep( ( int )pch, duration );
+			else
+				System.Threading.Thread.Sleep( duration );
 		}
 	}
 }

@@ -940,7 +940,13 @@ namespace solrilin.minicooper.ui
 				// The text ends 5 pixels left of the end piece. y -2 lifts the 8-point font into
 				// the 12-pixel height.
 				pe.Graphics.DrawString(charge_str, font,textbrush , (float)(end_piece.Left-size.Width-5f), -2);
+				font.Dispose();
+				textbrush.Dispose();
 			}
+			pen1.Dispose();
+			pen2.Dispose();
+			pen3.Dispose();
+			br.Dispose();
 		}
 	}
 }

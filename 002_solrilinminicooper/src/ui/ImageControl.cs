@@ -29,6 +29,8 @@ namespace solrilin.minicooper.ui
             // Drawn at natural size from the top-left corner, not scaled to the control.
             Rectangle rectangle = new Rectangle(0, 0, _image.Width, _image.Height);
             e.Graphics.DrawImage(_image, rectangle, 0, 0, _image.Width,_image.Height, GraphicsUnit.Pixel, imageAttributes);
+            backgroundBrush.Dispose();
+            imageAttributes.Dispose();
         }
 
         protected override void OnPaintBackground(PaintEventArgs e)

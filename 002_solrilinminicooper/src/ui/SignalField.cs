@@ -143,6 +143,7 @@ namespace solrilin.minicooper.ui
 			}
 
 			// Display the bars
+			Pen barPen = new Pen(Color.Gray);
 			for(int i = 0; i < _numBars; i++)
 			{
 				int x = progressBounds.X + (i * barWidth);
@@ -153,7 +154,7 @@ namespace solrilin.minicooper.ui
 				int width = (barHeight*(i + 1));
 
 				// Draw a border around the bar
-				g.DrawRectangle(new Pen(Color.Gray), (x), y,
+				g.DrawRectangle(barPen, (x), y,
 				                (height - 1), (width - 1));
 
 				if(Enabled)
@@ -183,8 +184,13 @@ namespace solrilin.minicooper.ui
 				Font antiFont = new Font("Arial", 8, FontStyle.Regular);
 				SolidBrush strBrush = new SolidBrush(_textColor);
 				g.DrawString(strVal, antiFont, strBrush, 3, 2);
+				antiFont.Dispose();
+				strBrush.Dispose();
 			}
 
+			barPen.Dispose();
+			backBrush.Dispose();
+			outsidePen.Dispose();
 			g.Dispose();
 		}
 
@@ -198,6 +204,8 @@ namespace solrilin.minicooper.ui
 		protected override void OnEnabledChanged(EventArgs e)
 		{
 			base.OnEnabledChanged(e);
+			// The back buffer is redrawn in the new state.
+			setStrength(_signalValue);
 			Invalidate();
 		}
 

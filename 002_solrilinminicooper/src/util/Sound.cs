@@ -77,15 +77,20 @@ namespace solrilin.minicooper.util
         {
             // The path is a manifest resource name. The method returns false when the resource is
             // missing or the index is outside 0..9.
-            Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(path);
-            if (stream != null && index >= 0 && index < 10)
+            using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(path))
             {
-                _soundBytes[index] = new byte[stream.Length];
-                if (_soundBytes[index] != null)
+                if (stream != null && index >= 0 && index < 10)
                 {
-                    stream.Read(_soundBytes[index], 0, (int)stream.Length);
+                    _soundBytes[index] = new byte[stream.Length];
+                    if (_soundBytes[index] != null)
+                    {
+                        stream.Read(_soundBytes[index], 0, (int)stream.Length);
+                        // Asynchronous playback reads the bytes after PlaySound returns, so they
+                        // must not move.
+                        GCHandle.Alloc(_soundBytes[index], GCHandleType.Pinned);
 
-                    return true;
+                        return true;
+                    }
                 }
             }
             return false;
@@ -93,15 +98,18 @@ namespace solrilin.minicooper.util
 
         public bool addAlertBytes(string path)
         {
-            Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(path);
-            if (stream != null)
+            using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(path))
             {
-                _alertBytes = new byte[stream.Length];
-                if (_alertBytes != null)
+                if (stream != null)
                 {
-                    stream.Read(_alertBytes, 0, (int)stream.Length);
+                    _alertBytes = new byte[stream.Length];
+                    if (_alertBytes != null)
+                    {
+                        stream.Read(_alertBytes, 0, (int)stream.Length);
+                        GCHandle.Alloc(_alertBytes, GCHandleType.Pinned);
 
-                    return true;
+                        return true;
+                    }
                 }
             }
             return false;
