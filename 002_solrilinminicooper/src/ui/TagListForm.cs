@@ -572,15 +572,11 @@ namespace solrilin.minicooper.ui {
         	}
             if(this._inventoryMode){
 				if(!this._tagListHash.Contains(key)){
-					if(tag != null){
-						this.updateTag(tag,t);
-						this.Invoke(new AddTagHandler(this.addTag),new object[]{tag});
-					}else{
+					if(tag == null){
 						tag = new Tag(t);
-						// Arms the flags' three-sighting countdown, as for a configured tag.
-						this.updateTag(tag,t);
-						this.Invoke(new AddTagHandler(this.addTag),new object[]{tag});
 					}
+					this.updateTag(tag,t);
+					this.Invoke(new AddTagHandler(this.addTag),new object[]{tag});
 					return;
 				}else{
 					tag = (Tag)this._tagListHash[key];
