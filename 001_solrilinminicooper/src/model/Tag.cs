@@ -168,12 +168,12 @@ namespace solrilin.minicooper.model
 			if (ss.Length==1) ss="00"+ss;
 			else if (ss.Length==2) ss="0"+ss;			
 
-			bool isTamper=false;
+			bool changed=false;
 			if (value!=-1)
 			{
 				if (_signpost!=ss) 
 				{
-					isTamper=true;
+					changed=true;
 					_signpost=ss;
 				}
 				// Every real reading restarts the three-miss countdown, even if the signpost
@@ -185,12 +185,12 @@ namespace solrilin.minicooper.model
 				_signpostCount--;
 				if (_signpostCount==0) 
 				{
-					isTamper=true;
+					changed=true;
 					_signpost="";
 				}
 			}
 			
-			return isTamper;
+			return changed;
 		}
 
 
@@ -201,7 +201,7 @@ namespace solrilin.minicooper.model
 		/// </summary>
 		public bool setSignPost04H(int highSignPost,int lowSignPost)
 		{
-			bool isTamper=false;
+			bool changed=false;
 
 			if (lowSignPost!=-1)
 			{
@@ -230,7 +230,7 @@ namespace solrilin.minicooper.model
 					// the signpost is cleared and reported as a change.
 					if (_signpost!=ss) 
 					{
-						isTamper=true;
+						changed=true;
 						_signpost=ss;
 					}
 				}
@@ -239,7 +239,7 @@ namespace solrilin.minicooper.model
 			else
 				_highSignPost=highSignPost;
 
-			return isTamper;
+			return changed;
 		}
 
         /// <summary>
@@ -250,10 +250,10 @@ namespace solrilin.minicooper.model
         /// </summary>
         public bool setLowBattery(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasLowBattery) isTamper=true;
+				if (!_hasLowBattery) changed=true;
 				_lowBatteryCount=3;			
 				_hasLowBattery=true;
 			}
@@ -263,18 +263,18 @@ namespace solrilin.minicooper.model
 				if (_lowBatteryCount==0)
 				{
 					_hasLowBattery=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 
 		public bool setSensorLowBattery(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasSensorLowBattery) isTamper=true;
+				if (!_hasSensorLowBattery) changed=true;
 				_sensorLowBatteryCount=3;			
 				_hasSensorLowBattery=true;
 			}
@@ -284,19 +284,19 @@ namespace solrilin.minicooper.model
 				if (_sensorLowBatteryCount==0)
 				{
 					_hasSensorLowBattery=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 
 
 		public bool setPanic(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasPanic) isTamper=true;
+				if (!_hasPanic) changed=true;
 				_panicCount=3;			
 				_hasPanic=true;
 			}
@@ -306,17 +306,17 @@ namespace solrilin.minicooper.model
 				if (_panicCount==0)
 				{
 					_hasPanic=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 		public bool setMotion(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasMotion) isTamper=true;
+				if (!_hasMotion) changed=true;
 				_motionCount=3;			
 				_hasMotion=true;
 			}
@@ -326,17 +326,17 @@ namespace solrilin.minicooper.model
 				if (_motionCount==0)
 				{
 					_hasMotion=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 		public bool setTamper(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasTamper) isTamper=true;
+				if (!_hasTamper) changed=true;
 				_tamperCount=3;			
 				_hasTamper=true;
 			}
@@ -346,17 +346,17 @@ namespace solrilin.minicooper.model
 				if (_tamperCount==0)
 				{
 					_hasTamper=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 		public bool setDoor(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasDoor) isTamper=true;
+				if (!_hasDoor) changed=true;
 				_doorCount=3;			
 				_hasDoor=true;
 			}
@@ -366,17 +366,17 @@ namespace solrilin.minicooper.model
 				if (_doorCount==0)
 				{
 					_hasDoor=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 		public bool setDryContact(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasDryContact) isTamper=true;
+				if (!_hasDryContact) changed=true;
 				_dryContactCount=3;			
 				_hasDryContact=true;
 			}
@@ -386,17 +386,17 @@ namespace solrilin.minicooper.model
 				if (_dryContactCount==0)
 				{
 					_hasDryContact=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 		public bool setFluid(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasFluid) isTamper=true;
+				if (!_hasFluid) changed=true;
 				_fluidCount=3;			
 				_hasFluid=true;
 			}
@@ -406,18 +406,18 @@ namespace solrilin.minicooper.model
 				if (_fluidCount==0)
 				{
 					_hasFluid=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 
 		public bool setFluidDisconnect(bool value)
 		{
-			bool isTamper=false;
+			bool changed=false;
 			if (value)
 			{
-				if (!_hasFluidDisconnect) isTamper=true;
+				if (!_hasFluidDisconnect) changed=true;
 				_fluidDisconnectCount=3;			
 				_hasFluidDisconnect=true;
 			}
@@ -427,10 +427,10 @@ namespace solrilin.minicooper.model
 				if (_fluidDisconnectCount==0)
 				{
 					_hasFluidDisconnect=false;
-					isTamper=true;
+					changed=true;
 				}
 			}
-			return isTamper;
+			return changed;
 		}
 
 
@@ -440,7 +440,7 @@ namespace solrilin.minicooper.model
         /// </summary>
         public bool setTemperature04D(int highTemp, int lowTemp)
 		{
-			bool isTamper=false;
+			bool changed=false;
 
             if (!_hasTemp)
             {
@@ -456,11 +456,11 @@ namespace solrilin.minicooper.model
 					// Bit 11 is the sign bit of a 12-bit value; for example 4095 becomes -1, which
 					// is -0.0625 degrees.
 					if (n>2047) n=n|unchecked((int)0xfffff000); // convert to signed integer
-					double dd=0.0625d*(double)n;
+					double dd=0.0625d*n;
 					
 					if (this._temp!=dd) 
 					{
-						isTamper=true;
+						changed=true;
 						_temp=dd;
 					}
 				}
@@ -469,11 +469,11 @@ namespace solrilin.minicooper.model
 			else
 				_highTemp=highTemp;
 
-			return isTamper;
+			return changed;
 		}
         public bool setTemperature04F(int highTemp, int lowTemp)
 		{
-			bool isTamper=false;
+			bool changed=false;
             if (!_hasTemp)
             {
                 _hasTemp = ((_highTemp != -1) && (lowTemp != -1));
@@ -485,11 +485,11 @@ namespace solrilin.minicooper.model
 					int n=_highTemp|lowTemp;
 					// Linear conversion of the unsigned 12-bit count at 0.04 degrees per count from
 					// -39.4; for example 1610 gives 25.0.
-					double dd=-39.4d+0.04d*(double)n;
+					double dd=-39.4d+0.04d*n;
 					
 					if (this._temp!=dd) 
 					{
-						isTamper=true;
+						changed=true;
 						_temp=dd;
 					}
 				}
@@ -498,7 +498,7 @@ namespace solrilin.minicooper.model
 			else
 				_highTemp=highTemp;
 
-			return isTamper;
+			return changed;
 		}
         /// <summary>
         /// Relative humidity depends on the current temperature, so it is only computed once a
@@ -506,7 +506,7 @@ namespace solrilin.minicooper.model
         /// </summary>
         public bool setHumidity04F(int highHum, int lowHum)
 		{
-			bool isTamper=false;
+			bool changed=false;
             if (!_hasHum)
             {
                 _hasHum = (_hasTemp && (_highHum != -1) && (lowHum != -1));
@@ -525,7 +525,7 @@ namespace solrilin.minicooper.model
 
                     if (this._hum != dd) 
 					{
-						isTamper=true;
+						changed=true;
                         this._hum = dd;
 					}
                 }
@@ -534,14 +534,14 @@ namespace solrilin.minicooper.model
             else
                 _highHum = highHum;
 
-			return isTamper;
+			return changed;
 		}
 		/// <summary>
 		/// The combined high and low parts are stored as the raw pressure count with no scaling.
 		/// </summary>
 		public bool setPressure04E(int highPressure, int lowPressure)
 		{
-			bool isTamper=false;
+			bool changed=false;
             if (!_hasPressure)
             {
 				_hasPressure=(_highPressure != -1 && lowPressure != -1);
@@ -553,7 +553,7 @@ namespace solrilin.minicooper.model
 					int n=_highPressure|lowPressure;
 					if (this._pressure!=n) 
 					{
-						isTamper=true;
+						changed=true;
 						this._pressure=n;
 					}
 				}
@@ -562,7 +562,7 @@ namespace solrilin.minicooper.model
             else
                 _highPressure = highPressure;
 
-			return isTamper;
+			return changed;
 		}
 		
 		public int BeaconCount{get{return _beaconCount;}}
@@ -572,7 +572,7 @@ namespace solrilin.minicooper.model
 		/// </summary>
 		public void beacon(bool isNormal)
 		{
-			long ts=DateTime.Now.Ticks/10000;
+			long ts=DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond;
 			this._beaconCount++;
 			this._lastBeacon=ts;
 			this._offline=false;
