@@ -530,7 +530,7 @@ namespace solrilin.minicooper.reader {
         prev = curr + 3;
         int commaCount = 0;
         for (int i=0; i<data.Length; i++) {
-          if (data[i]==(char)',') {
+          if (data[i]==',') {
             commaCount++;
           }
         }
@@ -821,9 +821,8 @@ namespace solrilin.minicooper.reader {
               if (keyValue1.Length>0 && keyValue1.StartsWith("PCMCIA")) {
                 // Search for the port name for this instance of the serial driver
                 string path = "SYSTEM\\CurrentControlSet\\Enum\\" + keyValue1 + "\\Device Parameters";
-                Microsoft.Win32.RegistryKey reg1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
-                regDev = reg1;
-                if (reg1!=null && regDev.ValueCount>0) {
+                regDev = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
+                if (regDev!=null && regDev.ValueCount>0) {
                   // Find port name
                   string portName = "";
                   string deviceName = "";
@@ -920,9 +919,8 @@ namespace solrilin.minicooper.reader {
                 if (keyValue1.Length>0) {
                   // Search for the port name for this particular instance of Ms Bts service
                   string path = "SYSTEM\\CurrentControlSet\\Enum\\" + keyValue1 + "\\Device Parameters";
-                  Microsoft.Win32.RegistryKey reg1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
-                  regDev = reg1;
-                  if (reg1!=null && regDev.ValueCount>0) {
+                  regDev = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
+                  if (regDev!=null && regDev.ValueCount>0) {
                     // Find ID, PORT
                     string deviceKey = "";
                     string serviceType = "";
@@ -1043,16 +1041,14 @@ namespace solrilin.minicooper.reader {
       try {
         // reg query HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\BTHPORT\Parameters\LocalServices
         string path = "SYSTEM\\CurrentControlSet\\Services\\BTHPORT\\Parameters\\LocalServices" + "\\" + serviceName;
-        Microsoft.Win32.RegistryKey reg = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
-        regKey = reg;
-        if (reg!=null && regKey.SubKeyCount>0) {
+        regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path);
+        if (regKey!=null && regKey.SubKeyCount>0) {
           foreach (string subKeyName in regKey.GetSubKeyNames()) {
             // reg query HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\BTHPORT\Parameters\
             //  LocalServices\{00001101-0000-1000-8000-00805f9b34fb}_LOCALMFG&0000\
             //  0e6f0cac24f5d80e53aa0276320509a9
-            Microsoft.Win32.RegistryKey reg1 = regKey.OpenSubKey(subKeyName);
-            regSubKey = reg1;
-            if (reg1!=null && regSubKey.ValueCount>0) {
+            regSubKey = regKey.OpenSubKey(subKeyName);
+            if (regSubKey!=null && regSubKey.ValueCount>0) {
               string name = "";
               byte[] deviceBytes = null;
               foreach (string valueName in regSubKey.GetValueNames()) {
