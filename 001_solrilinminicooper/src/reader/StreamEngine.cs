@@ -1491,10 +1491,6 @@ namespace solrilin.minicooper.reader
       {
         _02E.Clear();
       }
-      if (_02E != null)
-      {
-        _02E.Clear();
-      }
       if (_04A != null)
       {
         _04A.Clear();
@@ -2058,7 +2054,7 @@ namespace solrilin.minicooper.reader
           // Only the second payload character is read. Bit 1 of its value marks low battery, so
           // '2', '3', '6' and '7' set it.
           int payload = Int32.Parse(t.Payload.Substring(1,1));
-          t.LowBattery = (payload & 2) > 0 ? true : false;
+          t.LowBattery = (payload & 2) > 0;
         }
         catch (FormatException) { return 0; }
       }

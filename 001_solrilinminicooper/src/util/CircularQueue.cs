@@ -77,7 +77,7 @@ namespace solrilin.minicooper.util
                 _items++;
 				// Full is set once the next write slot would reach the read slot, that is when the
 				// queue holds size items.
-				_full = ((_writeIndex + 1) % _size == _readIndex ? true : false);
+				_full = ((_writeIndex + 1) % _size == _readIndex);
 				_empty = (_empty == true ? false : _empty );
 				_writeIndex = advance(_writeIndex);
 				retValue = true;
@@ -108,7 +108,7 @@ namespace solrilin.minicooper.util
 				obj = _data[_readIndex];
 				_items -= 1;
 				// Empty is set once the read position reaches the write position.
-				_empty = ((_readIndex + 1) % _size == _writeIndex ? true : false);
+				_empty = ((_readIndex + 1) % _size == _writeIndex);
 				_full = (_full == true ? false: _full);
 				_readIndex = advance(_readIndex);
 			}
