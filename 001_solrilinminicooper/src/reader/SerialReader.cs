@@ -18,7 +18,7 @@ namespace solrilin.minicooper.reader
 			if (_info.CreationTime == 0) {
 				// Stamped only on first use, so a record loaded from disk keeps its first creation
 				// time.
-				_info.CreationTime = DateTime.Now.Ticks / 10000;
+				_info.CreationTime = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 			}
 			if(baud > 0) {
 				_baudRate = baud;
@@ -48,7 +48,7 @@ namespace solrilin.minicooper.reader
 						_device.RtsEnable = true;
 					}
 					_state = DeviceState.started;
-					_info.LastConnect = DateTime.Now.Ticks / 10000;
+					_info.LastConnect = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 				}
 			}
 			catch (Exception) {
@@ -149,7 +149,7 @@ namespace solrilin.minicooper.reader
 			long retValue = 0;
 			// Milliseconds are turned into DateTime ticks, 100 ns each, for example 500 ms gives
 			// 5,000,000.
-			long maxTimeout = timeout * (10000);
+			long maxTimeout = timeout * TimeSpan.TicksPerMillisecond;
 			data = "";
 			try { 
 				if(_device == null) {
@@ -218,7 +218,7 @@ namespace solrilin.minicooper.reader
 		/// <returns></returns>
 		public override long readLine(ref string data, int timeout) {
 			long retValue = 0;
-			long maxTimeout = timeout * (10000);
+			long maxTimeout = timeout * TimeSpan.TicksPerMillisecond;
 			data = "";
 			try {
                 if(_device == null) {

@@ -238,7 +238,7 @@ namespace solrilin.minicooper.ui
 			if (iStrength <= 40) iStrength = 40;
 			else if (iStrength >= 115) iStrength = 115;
 			//use the numBars var
-			double barvalue = (double)(((double)(115-iStrength)/(115-40))*(numBars));
+			double barvalue = ((double)(115-iStrength)/(115-40))*numBars;
 			double rounded = barvalue-(int)(barvalue);
 			// Rounds half up, so 6.5 becomes 7.
 			if (rounded >= .5) {

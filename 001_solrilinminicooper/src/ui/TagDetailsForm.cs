@@ -606,7 +606,7 @@ namespace solrilin.minicooper.ui {
 				// Ticks are 100 ns, so LastBeacon is read as milliseconds. For example, 1000
 				// becomes 10,000,000 ticks, one second after DateTime.MinValue. Only the time of
 				// day is shown.
-				this.lastBeacon.Text = new DateTime( tag.LastBeacon * 10000 ).ToLongTimeString();
+				this.lastBeacon.Text = new DateTime( tag.LastBeacon * TimeSpan.TicksPerMillisecond ).ToLongTimeString();
 			}
 			else{
 		    	this.lastBeacon.Text = "";

@@ -237,10 +237,10 @@ namespace solrilin.minicooper.ui
 			// update offline flag if necessary
 			if (!tag.Offline && tag.LastBeacon != 0)
 			{
-				// Ticks / 10000 gives milliseconds. The tag is marked offline once more than
-				// 30,000 ms have passed since LastBeacon, which must therefore be in the same
-				// millisecond scale.
-				if (DateTime.Now.Ticks / 10000 - tag.LastBeacon > 30 * 1000 && //30 seconds
+				// Ticks / TicksPerMillisecond gives milliseconds. The tag is marked offline once
+				// more than 30,000 ms have passed since LastBeacon, which must therefore be in the
+				// same millisecond scale.
+				if (DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond - tag.LastBeacon > 30 * 1000 && //30 seconds
 						!tag.Offline)
 				{
 					tag.setOffline();
