@@ -38,12 +38,12 @@ namespace solrilin.minicooper.ui {
         private System.Windows.Forms.MenuItem _deleteMenu;
         private System.Windows.Forms.MenuItem _deleteAllMenu;
         private System.Windows.Forms.Panel _statusPanel;
-        private BatteryField _batteryField1;
+        private BatteryField _batteryField;
         private System.Windows.Forms.Label _assetCountLabel;
         private System.Windows.Forms.Label _readerStatusLabel;
         private TagListPanel _tagListPanel;
         private Microsoft.WindowsCE.Forms.InputPanel inputPanel1;
-        private System.Windows.Forms.MenuItem menuItem2;
+        private System.Windows.Forms.MenuItem _diagnosticsMenu;
         private List<Tag> _tagList;
         private Configuration _configuration;
         private ReaderStatus  _readerStatus;
@@ -86,7 +86,7 @@ namespace solrilin.minicooper.ui {
             this._closeMenu = new System.Windows.Forms.MenuItem();
             this._rightMenu = new System.Windows.Forms.MenuItem();
             this._startReaderMenu = new System.Windows.Forms.MenuItem();
-            this.menuItem2 = new System.Windows.Forms.MenuItem();
+            this._diagnosticsMenu = new System.Windows.Forms.MenuItem();
             this._optionsMenu = new System.Windows.Forms.MenuItem();
             this.menuItem1 = new System.Windows.Forms.MenuItem();
             this._detailsMenu = new System.Windows.Forms.MenuItem();
@@ -100,7 +100,7 @@ namespace solrilin.minicooper.ui {
             this._deviceNameLabel = new System.Windows.Forms.Label();
             this._statusPanel = new System.Windows.Forms.Panel();
             this._readerStatusLabel = new System.Windows.Forms.Label();
-            this._batteryField1 = new solrilin.minicooper.ui.BatteryField();
+            this._batteryField = new solrilin.minicooper.ui.BatteryField();
             this._assetCountLabel = new System.Windows.Forms.Label();
             this._tagListPanel = new solrilin.minicooper.ui.TagListPanel();
             this.inputPanel1 = new Microsoft.WindowsCE.Forms.InputPanel();
@@ -111,7 +111,7 @@ namespace solrilin.minicooper.ui {
             this._closeMenu.Text = "Close";
             this._closeMenu.Click += new System.EventHandler(this.onCloseMenuClick);
             this._rightMenu.MenuItems.Add(this._startReaderMenu);
-            this._rightMenu.MenuItems.Add(this.menuItem2);
+            this._rightMenu.MenuItems.Add(this._diagnosticsMenu);
             this._rightMenu.MenuItems.Add(this._optionsMenu);
             this._rightMenu.MenuItems.Add(this.menuItem1);
             this._rightMenu.MenuItems.Add(this._detailsMenu);
@@ -125,8 +125,8 @@ namespace solrilin.minicooper.ui {
             this._rightMenu.Text = "Menu";
             this._startReaderMenu.Text = "Start Reader";
             this._startReaderMenu.Click += new System.EventHandler(this.onStartReaderMenuClick);
-            this.menuItem2.Text = "Diagnostics";
-            this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click);
+            this._diagnosticsMenu.Text = "Diagnostics";
+            this._diagnosticsMenu.Click += new System.EventHandler(this.onDiagnosticsMenuClick);
             this._optionsMenu.Text = "Options";
             this._optionsMenu.Click += new System.EventHandler(this.onOptionsMenuClick);
             this.menuItem1.Text = "-";
@@ -157,7 +157,7 @@ namespace solrilin.minicooper.ui {
             this._statusPanel.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
             this._statusPanel.Controls.Add(this._readerStatusLabel);
-            this._statusPanel.Controls.Add(this._batteryField1);
+            this._statusPanel.Controls.Add(this._batteryField);
             this._statusPanel.Controls.Add(this._assetCountLabel);
             this._statusPanel.Location = new System.Drawing.Point(0, 250);
             this._statusPanel.Name = "_statusPanel";
@@ -167,12 +167,12 @@ namespace solrilin.minicooper.ui {
             this._readerStatusLabel.Name = "_readerStatusLabel";
             this._readerStatusLabel.Size = new System.Drawing.Size(73, 18);
             this._readerStatusLabel.Text = "Offline";
-            this._batteryField1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this._batteryField1.Location = new System.Drawing.Point(140, 3);
-            this._batteryField1.Name = "_batteryField1";
-            this._batteryField1.Size = new System.Drawing.Size(100, 12);
-            this._batteryField1.TabIndex = 1;
-            this._batteryField1.Text = "batteryField1";
+            this._batteryField.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+            this._batteryField.Location = new System.Drawing.Point(140, 3);
+            this._batteryField.Name = "_batteryField";
+            this._batteryField.Size = new System.Drawing.Size(100, 12);
+            this._batteryField.TabIndex = 1;
+            this._batteryField.Text = "batteryField";
             this._assetCountLabel.Location = new System.Drawing.Point(0, 0);
             this._assetCountLabel.Name = "_assetCountLabel";
             this._assetCountLabel.Size = new System.Drawing.Size(55, 18);
@@ -218,7 +218,7 @@ namespace solrilin.minicooper.ui {
             _tagList = new List<Tag>();
             _tagListHash = new Hashtable();
 
-            // Form事件
+            // Form events
             this.Closing += new CancelEventHandler(onCloseMenuClick);
 
             this.BackColor = Color.LightSlateGray;
@@ -231,7 +231,7 @@ namespace solrilin.minicooper.ui {
 		    // Background one-second loop that plays pending alerts, re-sorts the list and
 		    // refreshes the rows. Marked background so it does not keep the process alive after
 		    // the form closes.
-		    this._timerThread = new Thread(new ThreadStart( this.timeFunction2));
+		    this._timerThread = new Thread(new ThreadStart( this.timerFunction));
 		    this._timerThread.IsBackground = true;
 		    this._timerThread.Start();
         }
@@ -265,7 +265,7 @@ namespace solrilin.minicooper.ui {
         /// them, sorts _tagList under the same lock that updateTag and addTag take, then marshals a
         /// non-forced refresh onto the UI thread.
         /// </summary>
-        public void timeFunction2(){
+        public void timerFunction(){
 
             while(true){
                 Thread.Sleep(1000);
@@ -599,10 +599,10 @@ namespace solrilin.minicooper.ui {
     		this._readerStatus = s;
             this._readerStatusLabel.Text = s.Online ? Resource1.OnlineLabel : Resource1.OfflineLabel;
             if(s.Online){
-                this._batteryField1.Charge = s.BatteryLevel;
+                this._batteryField.Charge = s.BatteryLevel;
             }else{
                 // A charge of -1 marks the battery as unknown while the reader is offline.
-                this._batteryField1.Charge = -1;
+                this._batteryField.Charge = -1;
                 if(s.Message.Length > 0){
                     MessageBox.Show(s.Message);
                     // The message is cleared after it is shown, so the same status object does not
@@ -854,7 +854,7 @@ namespace solrilin.minicooper.ui {
             if(tag != null) {
                 AddZoneDialog form = new AddZoneDialog(tag, _configuration.Zones);
                 if(form.ShowDialog() == DialogResult.OK) {
-                    Zone zone = (Zone)form.Zone;
+                    Zone zone = form.Zone;
                     if(zone != null) {
 	                    if(form.NewZone) {
 	                        _configuration.addZone(zone);
@@ -1038,7 +1038,7 @@ namespace solrilin.minicooper.ui {
         	this._sound.addSoundBytes(fname,9);
         }
 
-        private void menuItem2_Click(object sender, System.EventArgs e)
+        private void onDiagnosticsMenuClick(object sender, System.EventArgs e)
         {
         	// Only one diagnostics window exists at a time. Its Disposed handler clears the
         	// reference and turns off the engine's diagnostic mode.
