@@ -80,14 +80,14 @@ namespace solrilin.minicooper.ui
 			_selectedRb = rb.TabIndex - 1;			
 		}
 
-		private void menuItem2_Click(object sender, System.EventArgs e)
+		private void onFileMenuClick(object sender, System.EventArgs e)
 		{
 			OpenFileDialog dlg = new OpenFileDialog();
 			dlg.Filter = "XML Format (*.xml)|*.xml";
 			if (dlg.ShowDialog() == DialogResult.OK)
 			{		
-                solrilin.minicooper.model.ImportContainer _importContainer = new ImportContainer();
-				int keyCount = _importContainer.loadFromFile(dlg.FileName);
+                ImportContainer importContainer = new ImportContainer();
+				int keyCount = importContainer.loadFromFile(dlg.FileName);
 				// Fewer than four keys counts as a failed import; the configuration is only taken
 				// over from four keys upward.
 				if (keyCount >= 4)
@@ -95,15 +95,15 @@ namespace solrilin.minicooper.ui
                     _label.Text = dlg.FileName + MobileTrakLite.solrilin.minicooper.localisation.Resource1.ImportSuccessMsg + "\n\n";
 					// Only a successful import replaces Configuration; a failed one leaves any
 					// earlier value in place.
-					this.Configuration = _importContainer.Configuration;
+					this.Configuration = importContainer.Configuration;
                     
 				}
-				else if (_importContainer.XmlError != null)
+				else if (importContainer.XmlError != null)
 				{
                     // A parse error takes priority over the generic message, so the user sees why
                     // the file was rejected.
                     _label.Text = dlg.FileName + MobileTrakLite.solrilin.minicooper.localisation.Resource1.ImportNotSuccessMsg + "\n\n";
-					_label.Text += _importContainer.XmlError;
+					_label.Text += importContainer.XmlError;
 				}
 				else
 				{	
@@ -163,7 +163,7 @@ namespace solrilin.minicooper.ui
 			// _fileMenu
 			// 
             this._fileMenu.Text = "Import From File";
-            this._fileMenu.Click += new System.EventHandler(this.menuItem2_Click);
+            this._fileMenu.Click += new System.EventHandler(this.onFileMenuClick);
 			// 
 			// ImportConfigForm
 			//
