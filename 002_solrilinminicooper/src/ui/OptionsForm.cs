@@ -20,74 +20,74 @@ namespace solrilin.minicooper.ui
             // Required for Windows Form Designer support
             //
             InitializeComponent();
-            Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.AppName;
-            this.menuItem1.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.CancelLabel;
-            this.label1.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.RangeSettingsLabel + ":";
-            this.label2.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.SoundLabel + ":";
-            this.label5.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.LabelLabel + ":";
-            this.label6.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.SortByLabel + ":";
-            this.label7.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.ShowZoneLabel + ":";
-            this.label8.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.ColorLabel + ":";
-            this.label9.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.VibrateLabel + ":";
-            this.label4.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.StatusBarLabel + ":";
-            this.label3.Text = MobileTrakLite.solrilin.minicooper.localisation.Resource1.UnitsLabel + ":";
+            Text = Resource1.AppName;
+            this.menuItem1.Text = Resource1.CancelLabel;
+            this.label1.Text = Resource1.RangeSettingsLabel + ":";
+            this.label2.Text = Resource1.SoundLabel + ":";
+            this.label5.Text = Resource1.LabelLabel + ":";
+            this.label6.Text = Resource1.SortByLabel + ":";
+            this.label7.Text = Resource1.ShowZoneLabel + ":";
+            this.label8.Text = Resource1.ColorLabel + ":";
+            this.label9.Text = Resource1.VibrateLabel + ":";
+            this.label4.Text = Resource1.StatusBarLabel + ":";
+            this.label3.Text = Resource1.UnitsLabel + ":";
 
             // setup sound options
-            this.soundCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OffLabel);
+            this.soundCB.Items.Add(Resource1.OffLabel);
             // Sound and vibrate share this order: 0 off, 1 on beacon, 2 on alert.
-            this.soundCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OnBeaconLabel);
-            this.soundCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OnAlertLabel);
+            this.soundCB.Items.Add(Resource1.OnBeaconLabel);
+            this.soundCB.Items.Add(Resource1.OnAlertLabel);
 
             // setup label options
-            this.labelCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.TagIdLabel);
+            this.labelCB.Items.Add(Resource1.TagIdLabel);
             // Index 1 (asset name) maps to TagName true.
-            this.labelCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.AssetNameLabel);
+            this.labelCB.Items.Add(Resource1.AssetNameLabel);
 
             // setup sort by options
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.NoneLabel);
+            this.sortByCB.Items.Add(Resource1.NoneLabel);
             // SortBy is this index, so valid values are 0 to 15 in this order.
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.NameLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.ZoneLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.TimeLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.SignalStrengthLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.MotionLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.TamperLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.PanicLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.LowBatteryLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.DoorLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.TemperatureLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.HumidityLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.PressureLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.DryContactLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.FluidLabel);
-            this.sortByCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.SensorLowBatteryLabel);
+            this.sortByCB.Items.Add(Resource1.NameLabel);
+            this.sortByCB.Items.Add(Resource1.ZoneLabel);
+            this.sortByCB.Items.Add(Resource1.TimeLabel);
+            this.sortByCB.Items.Add(Resource1.SignalStrengthLabel);
+            this.sortByCB.Items.Add(Resource1.MotionLabel);
+            this.sortByCB.Items.Add(Resource1.TamperLabel);
+            this.sortByCB.Items.Add(Resource1.PanicLabel);
+            this.sortByCB.Items.Add(Resource1.LowBatteryLabel);
+            this.sortByCB.Items.Add(Resource1.DoorLabel);
+            this.sortByCB.Items.Add(Resource1.TemperatureLabel);
+            this.sortByCB.Items.Add(Resource1.HumidityLabel);
+            this.sortByCB.Items.Add(Resource1.PressureLabel);
+            this.sortByCB.Items.Add(Resource1.DryContactLabel);
+            this.sortByCB.Items.Add(Resource1.FluidLabel);
+            this.sortByCB.Items.Add(Resource1.SensorLowBatteryLabel);
  
             // setup show zone options
-            this.showZoneCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OnLabel);
+            this.showZoneCB.Items.Add(Resource1.OnLabel);
             // On is index 0, mapped to true; status bar uses the same order.
-            this.showZoneCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OffLabel);
+            this.showZoneCB.Items.Add(Resource1.OffLabel);
  
             // setup color options
-            this.barColorCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.GreenLabel);
+            this.barColorCB.Items.Add(Resource1.GreenLabel);
             // Green, Blue, Red correspond to Color 0, 1, 2, but the mapping is made by label text,
             // not index.
-            this.barColorCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.BlueLabel);
-            this.barColorCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.RedLabel);
+            this.barColorCB.Items.Add(Resource1.BlueLabel);
+            this.barColorCB.Items.Add(Resource1.RedLabel);
 
             // setup status options
-            this.statusCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OnLabel);
-            this.statusCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OffLabel);
+            this.statusCB.Items.Add(Resource1.OnLabel);
+            this.statusCB.Items.Add(Resource1.OffLabel);
 
             // setup vibrate options
-            this.vibrateCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OffLabel);
-            this.vibrateCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OnBeaconLabel);
-            this.vibrateCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.OnAlertLabel);
+            this.vibrateCB.Items.Add(Resource1.OffLabel);
+            this.vibrateCB.Items.Add(Resource1.OnBeaconLabel);
+            this.vibrateCB.Items.Add(Resource1.OnAlertLabel);
 
 
             // setup temperature units
-            this.unitsCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.MetricLabel);
+            this.unitsCB.Items.Add(Resource1.MetricLabel);
             // Units is the index: 0 metric, 1 imperial.
-            this.unitsCB.Items.Add(MobileTrakLite.solrilin.minicooper.localisation.Resource1.ImperialLabel);
+            this.unitsCB.Items.Add(Resource1.ImperialLabel);
 
             
             // EnabledChanged fires only on a change, so a panel already shown when the form opens
@@ -136,16 +136,16 @@ namespace solrilin.minicooper.ui
             opts.Range = (short)(this.rangeCB.SelectedIndex + 1);
             opts.Sound = soundCB.SelectedIndex;
             opts.Vibrate = vibrateCB.SelectedIndex;
-            opts.TagName = (labelCB.SelectedIndex == 0 ? false : true);
+            opts.TagName = (labelCB.SelectedIndex != 0);
             opts.SortBy = (short)sortByCB.SelectedIndex;
-            opts.ShowZone = (showZoneCB.SelectedIndex == 0 ? true : false);
+            opts.ShowZone = (showZoneCB.SelectedIndex == 0);
 
             // this is another mystery. using Resource1.* values causes errors
             // DIY - uses a local var
             string color = (string)barColorCB.SelectedItem;
             opts.Color = (short)(color == Resource1.RedLabel ? 2 : (color == Resource1.BlueLabel ? 1 : 0));
 
-            opts.StatusBar = (statusCB.SelectedIndex == 0 ? true : false);
+            opts.StatusBar = (statusCB.SelectedIndex == 0);
             opts.Units = unitsCB.SelectedIndex;
             return opts;
         }
