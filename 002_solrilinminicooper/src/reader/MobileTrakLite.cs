@@ -164,7 +164,7 @@ namespace solrilin.minicooper.reader
 		{	
 			Int64 ret = 0;
 			// Milliseconds to ticks: 1 ms is 10,000 ticks, so 200 ms becomes 2,000,000.
-			Int64 timeout_ticks = timeout*10000;//TimeSpan.TicksPerMillisecond per millisecond
+			Int64 timeout_ticks = timeout*TimeSpan.TicksPerMillisecond;
 			StringBuilder buffer = new StringBuilder(length+1000);
 			if (_socket == null)
 			{
@@ -243,7 +243,7 @@ namespace solrilin.minicooper.reader
 		public override Int64 readLine(ref String data, int timeout)
 		{	
 			Int64 ret = 0;
-			Int64 timeout_ticks = timeout*10000;//TimeSpan.TicksPerMillisecond per millisecond
+			Int64 timeout_ticks = timeout*TimeSpan.TicksPerMillisecond;
 			data = "";
 
 			if (_socket == null)
@@ -480,7 +480,7 @@ namespace solrilin.minicooper.readerwm
 		public override long read(ref string data, int length, int timeout) //---------- Read
 		{	
 			long ret = 0;
-			long timeout_ticks = timeout*10000;//TimeSpan.TicksPerMillisecond per millisecond
+			long timeout_ticks = timeout*TimeSpan.TicksPerMillisecond;
 			if (_networkStream == null)
 			{
 				ret = 0;
@@ -543,7 +543,7 @@ namespace solrilin.minicooper.readerwm
 		public override long readLine(ref string data, int timeout) 
 		{	
 			long ret = 0;
-			long timeout_ticks = timeout*10000;//TimeSpan.TicksPerMillisecond per millisecond
+			long timeout_ticks = timeout*TimeSpan.TicksPerMillisecond;
 			data = "";
 			if (_networkStream == null)
 			{
@@ -939,7 +939,7 @@ namespace solrilin.minicooper.ui
 				System.Drawing.SizeF size = pe.Graphics.MeasureString(charge_str, font);
 				// The text ends 5 pixels left of the end piece. y -2 lifts the 8-point font into
 				// the 12-pixel height.
-				pe.Graphics.DrawString(charge_str, font,textbrush , (float)(end_piece.Left-size.Width-5f), -2);
+				pe.Graphics.DrawString(charge_str, font,textbrush , end_piece.Left-size.Width-5f, -2);
 				font.Dispose();
 				textbrush.Dispose();
 			}

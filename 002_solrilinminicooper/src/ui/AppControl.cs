@@ -99,8 +99,7 @@ namespace solrilin.minicooper.ui
         //Help function to find the MAIN window handle.
         static uint FindWindow(string windowName)
         {
-            uint hWnd = FindWindow(null, windowName);
-            return hWnd;
+            return FindWindow(null, windowName);
         }
 
         //Help function to bring window to restore state if it was originally maximized.

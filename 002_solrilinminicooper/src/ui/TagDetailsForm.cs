@@ -387,7 +387,7 @@ namespace solrilin.minicooper.ui
             
             if (tag.HasHum)
             {
-                double hum = (double) tag.Humidity;
+                double hum = tag.Humidity;
                 humLabel.Text = Math.Round(hum, 1).ToString() + "%";
             }
             else

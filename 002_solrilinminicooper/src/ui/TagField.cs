@@ -272,10 +272,10 @@ namespace solrilin.minicooper.ui
 
         public void setRFTag(Tag tag, bool forceUpdate)
         {
-            // LastBeacon is in milliseconds (Ticks/10000), so a tag not heard for over 30 seconds
-            // is marked offline once; 0 means never heard and is skipped.
+            // LastBeacon is in milliseconds (Ticks/TicksPerMillisecond), so a tag not heard for
+            // over 30 seconds is marked offline once; 0 means never heard and is skipped.
             if (tag.LastBeacon != 0 &&
-                (((DateTime.Now.Ticks/10000) - tag.LastBeacon) > 30000) &&
+                (((DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond) - tag.LastBeacon) > 30000) &&
                 !tag.Offline) // declare ourselves offline
             {
                 tag.setOffline();

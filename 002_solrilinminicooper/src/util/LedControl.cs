@@ -94,8 +94,7 @@ namespace solrilin.minicooper.util
 			info.ledNum = led;
 			info.offOnBlink = (int)newState;
 
-			bool ret = NLedSetDevice(NLED_SETTINGS_INFO_ID, ref info);
-			return ret;
+			return NLedSetDevice(NLED_SETTINGS_INFO_ID, ref info);
 		}
 
         int _duration = 400;
