@@ -78,7 +78,7 @@ namespace solrilin.minicooper.util
 				// Full is set once the next write slot would reach the read slot, that is when the
 				// queue holds size items.
 				_full = ((_writeIndex + 1) % _size == _readIndex);
-				_empty = (_empty == true ? false : _empty );
+				_empty = false;
 				_writeIndex = advance(_writeIndex);
 				retValue = true;
 			}
@@ -109,7 +109,7 @@ namespace solrilin.minicooper.util
 				_items -= 1;
 				// Empty is set once the read position reaches the write position.
 				_empty = ((_readIndex + 1) % _size == _writeIndex);
-				_full = (_full == true ? false: _full);
+				_full = false;
 				_readIndex = advance(_readIndex);
 			}
 			return obj;
