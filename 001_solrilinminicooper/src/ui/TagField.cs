@@ -46,15 +46,15 @@ namespace solrilin.minicooper.ui
 		/// </summary>
 		static TagField()
 		{
-			AddImage("motion.png", 0);
-			AddImage("tamper.png", 1);
-			AddImage("panic.png", 2);
-			AddImage("lowbattery.png", 3);
-			AddImage("doorOpen.png", 4);
-			AddImage("sensorlowbattery.png", 5);
-			AddImage("drycontact_open.png", 6);
-			AddImage("drycontact_closed.png", 7);
-			AddImage("wet.png", 8);
+			AddImage("motion.png", (int)TagStateImage.Motion);
+			AddImage("tamper.png", (int)TagStateImage.Tamper);
+			AddImage("panic.png", (int)TagStateImage.Panic);
+			AddImage("lowbattery.png", (int)TagStateImage.LowBattery);
+			AddImage("doorOpen.png", (int)TagStateImage.DoorOpen);
+			AddImage("sensorlowbattery.png", (int)TagStateImage.SensorLowBattery);
+			AddImage("drycontact_open.png", (int)TagStateImage.DryContactOpen);
+			AddImage("drycontact_closed.png", (int)TagStateImage.DryContactClosed);
+			AddImage("wet.png", (int)TagStateImage.Fluid);
 		}
 
 		private static void AddImage(String name, int index)
@@ -423,8 +423,7 @@ namespace solrilin.minicooper.ui
 		}
 
 		/// <summary>
-		/// Member order must match the AddImage indexes in the static constructor, because the enum
-		/// value is used as the index into both _images and _imageControls.
+		/// The enum value is used as the index into both _images and _imageControls.
 		/// </summary>
 		private enum TagStateImage
 		{

@@ -9,8 +9,7 @@ namespace solrilin.minicooper.ui
     public class TagField : UserControl
     {
         /// <summary>
-        /// Values double as indexes into _images and _imageControls, so they must match the
-        /// AddImage indexes and stay below 9.
+        /// Values double as indexes into _images and _imageControls, so they must stay below 9.
         /// </summary>
         private enum TagStateImage
         {
@@ -76,15 +75,15 @@ namespace solrilin.minicooper.ui
             // Size must cover every TagStateImage value; _imageControls is sized from this array.
             _images = new Image[9];
 
-            AddImage("motion.gif", 0);
-            AddImage("tamper.gif", 1);
-            AddImage("panic.gif", 2);
-            AddImage("lowbattery.gif", 3);
-            AddImage("dooropen.gif", 4);
-            AddImage("sensorlowbattery.gif", 5);
-            AddImage("drycontact_open.gif", 6);
-            AddImage("drycontact_closed.gif", 7);
-            AddImage("wet.gif", 8);
+            AddImage("motion.gif", (int)TagStateImage.Motion);
+            AddImage("tamper.gif", (int)TagStateImage.Tamper);
+            AddImage("panic.gif", (int)TagStateImage.Panic);
+            AddImage("lowbattery.gif", (int)TagStateImage.LowBattery);
+            AddImage("dooropen.gif", (int)TagStateImage.Door);
+            AddImage("sensorlowbattery.gif", (int)TagStateImage.SensorLowBattery);
+            AddImage("drycontact_open.gif", (int)TagStateImage.DryContactOpen);
+            AddImage("drycontact_closed.gif", (int)TagStateImage.DryContactClosed);
+            AddImage("wet.gif", (int)TagStateImage.FluidDetected);
         }
 
         private static void AddImage(string name, int index)

@@ -398,7 +398,7 @@ namespace solrilin.minicooper.ui {
         public void onKeyPress(object sender, KeyPressEventArgs e){
         	char	k = e.KeyChar;
         	switch(k){
-        		case (char)0x1b:
+        		case (char)Keys.Escape:
         			e.Handled = true;
         			break;
         		default:
