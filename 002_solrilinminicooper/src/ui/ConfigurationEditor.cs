@@ -111,6 +111,7 @@ namespace solrilin.minicooper.ui
                 _configuration.addTag(form.Tag);
                 fillAssetList();
             }
+            form.Dispose();
         }
 
         private void onDeleteMenuClick(object sender, System.EventArgs e)
